@@ -591,7 +591,7 @@ namespace ReviLink2k25n
                       {
                         if (nWork < 1)
                         {
-                          docCache.SetCachedElem(CSGlobals.ActiveDocument, elem);
+                          docCache.SetCachedElem(CSGlobals.ActiveDocument, elem, null);
                         }
                         else if (elem is ElementType)
                         {
@@ -672,6 +672,14 @@ namespace ReviLink2k25n
     public static void ClearProtectedElements()
     {
       _protectedElements.Clear();
+    }
+
+    /// <summary>
+    /// True when the element was sent to Mosaico with the last assignment and its answer is pending.
+    /// </summary>
+    public static bool IsProtectedElement(ElementId id)
+    {
+      return _protectedElements.Contains(id);
     }
 
     /// <summary>

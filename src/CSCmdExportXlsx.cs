@@ -115,7 +115,7 @@ namespace ReviLink2k25n
 
                             // An instance gets a row only when it carries the estimate parameters
                             // and has an IFC GUID.
-                            if (CSGlobals.GetMosaicoParameters(oEle, out Parameter oParamMosaico, isInstance: true) == true && oParamMosaico != null)
+                            if (CSGlobals.GetMosaicoParameters(oEle, out Parameter oParamMosaico, IsElement: true) == true && oParamMosaico != null)
                             {
                                 string sValueGuid = String.Empty;
                                 if (CSGlobals.GetElemParameterAsString(oEle, BuiltInParameter.IFC_GUID, ref sValueGuid) == true)
@@ -271,7 +271,7 @@ namespace ReviLink2k25n
                             // A type gets its own row keyed by its IFC type GUID, and the same
                             // GUID check keeps it to one row even when many instances share the
                             // type.
-                            if (oEleTypeRevit != null && CSGlobals.GetMosaicoParameters(oEleTypeRevit, out Parameter oParamMosaicoType, isInstance: false) == true && oParamMosaicoType != null)
+                            if (oEleTypeRevit != null && CSGlobals.GetMosaicoParameters(oEleTypeRevit, out Parameter oParamMosaicoType, IsElement: false) == true && oParamMosaicoType != null)
                             {
                                 string sValueGuid = String.Empty;
 

@@ -457,7 +457,7 @@ namespace ReviLink2k25n
                                                                 //cicliamo su tutta la lista degli articoli
                                                                 foreach (CSMosElemInfo.CSMosArtInfo artInfo in (i == 0 ? elemCache._InfosE._ArtList : elemCache._InfosT._ArtList))
                                                                 {
-                                                                    String key = String.Format("{0}-{1}-{2}", artInfo.nTipoDb, artInfo.nIdArticolo, artInfo.nIdTipologia);
+                                                                    String key = String.Format("{0}-{1}-{2}", artInfo.nTipoDb, artInfo.nIdTipologia, artInfo.nIdArticolo);
 
                                                                     CSChangedArtInfo newInfo = null;
                                                                     if (mapArtProcessati.TryGetValue(key, out newInfo))

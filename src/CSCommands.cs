@@ -144,7 +144,7 @@ namespace ReviLink2k25n
                                             // The type safety string is written only when the
                                             // element inherits from its type; otherwise the line
                                             // is empty but still present.
-                                            strLine = elem.Value._InfosE._bEreditaArt ? elem.Value._InfosT.SicsToString() : "";
+                                            strLine = elem.Value._InfosE._bEreditaSic ? elem.Value._InfosT.SicsToString() : "";
                                                 file.WriteLine(strLine);
                                         }
                                     }
@@ -453,12 +453,14 @@ namespace ReviLink2k25n
                 progressDlg.progCtrl.Style = ProgressBarStyle.Marquee;
                 progressDlg.Show();
                 Type objClassType;
+                // Classe del server indicata nel .config dell'add-in (dove non c'è COM), altrimenti il CLSID.
+                string strServerClass = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location).AppSettings.Settings["ReviServerNClass"]?.Value;
 
                 // Ottiene il tipo COM dal CLSID.
-                objClassType = Marshal.GetTypeFromCLSID(new Guid("D03528EE-CBBA-4825-BA64-B764F05F2FCA"));
+                objClassType = String.IsNullOrEmpty(strServerClass) ? Marshal.GetTypeFromCLSID(new Guid("D03528EE-CBBA-4825-BA64-B764F05F2FCA")) : Type.GetType(strServerClass, true);
 
-                // Creates the COM server from its fixed CLSID. If the class is not registered,
-                // objClassType can be null and the exception is not caught here.
+                // Creates the COM server from its fixed CLSID, or the configured class. If the class
+                // is not registered, objClassType can be null and the exception is not caught here.
                 CSGlobals.RL._ReviServer = (ReviServerN.Application)Activator.CreateInstance(objClassType);
 
                 progressDlg.Close();
@@ -468,7 +470,7 @@ namespace ReviLink2k25n
                 CSDocCache docCache = CSGlobals.RL._Cache.GetOrCreateCachedDoc(CSGlobals.ActiveDocument);
                 // Parameters are added and formulas checked only when a document is open.
                 // Initialisation is still marked complete either way.
-                CSGlobals.RL.AddCustomParameters(CSGlobals.ActiveDocument, ParametriMosaicoBit.PMB_TUTTI);
+                CSGlobals.RL.AddCustomParameters(CSGlobals.ActiveDocument, ParametriMosaicoBit.TutteLeUdm);
                 docCache.ValidateFormulasParameters();
 
                 // The code-page provider is registered only on this branch; export and import both

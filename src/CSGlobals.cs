@@ -1771,6 +1771,17 @@ namespace ReviLink2k25n
 			}
 		}
 		/// <summary>
+		/// Result codes of the server's Genera calls; a failed call leaves 0 (eIsOffline).
+		/// </summary>
+		public enum EReturn
+		{
+			eIsOffline = 0,
+			eGeneraOk = 1,
+			eGeneraMosaico = 2,
+			eIsNotConnected = 3,
+			eConfigMosaico = 4
+		}
+		/// <summary>
 		/// One member per Revit API class recognised by GetTipoElemento. Members must be appended,
 		/// never inserted or reordered, if their numeric values are kept anywhere. Membership in
 		/// IsTipoElementoAssociable decides which kinds can be linked.

@@ -143,14 +143,15 @@ namespace ReviLink2k25n
 
             foreach (var info in layerInfos)
             {
-                // The first element of a type supplies all its layers; later elements of the same
-                // type add nothing, since all layers share that UniqueId.
+                // The first element of a type supplies all its layers; the type is marked after
+                // them, so later elements of the same type, whose layers share its UniqueId, add
+                // nothing.
                 if (!_typeUniqueIds.Contains(info.TypeUniqueId))
                 {
                     _layers.Add(info);
-                    _typeUniqueIds.Add(info.TypeUniqueId);
                 }
             }
+            if (layerInfos.Count > 0) _typeUniqueIds.Add(layerInfos[0].TypeUniqueId);
         }
 
         public bool SerializeTo(StreamWriter sw)

@@ -39,7 +39,7 @@ namespace ReviLink2k25n
             LoadParametriProgetto(doc);
 
             string strFileName = "";
-            MosaicoProject pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
+            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
                         
             foreach (MosaicoParameter item in pro.CreateMosaicoParameters().Parameters)
             {

@@ -27,7 +27,7 @@ namespace ReviLink2k25n
         {
             string strFileName = "";
 
-            MosaicoProject pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
+            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
 
             foreach (MosaicoParameter item in pro.CreateMosaicoParameters().Parameters)
             {

@@ -155,11 +155,9 @@ namespace ReviLink2k25n
 
                     if (isType)
                     {
-                        // The cache entry holds the type unique id, which is used to find the
-                        // ElementType whose instances must be recalculated.
-                        string elemUniqueId = cachedDoc.Elementi[modifiedElement.UniqueId]._UniqueIdTipo;
-                        ElementType docElem = doc.GetElement(elemUniqueId) as ElementType;
-                        cachedDoc.SetRicalcolateElemsOfType(doc, docElem);
+                        // The changed element is itself the ElementType whose instances must be
+                        // recalculated.
+                        cachedDoc.SetRicalcolateElemsOfType(doc, modifiedElement as ElementType);
                     }
                     else
                     {
@@ -533,6 +531,8 @@ namespace ReviLink2k25n
                 application.ControlledApplication.DocumentOpened -= OnDocumentOpenedRevilink;
                 application.ControlledApplication.DocumentClosing -= OnDocumentClosingRevilink;
                 application.ControlledApplication.DocumentClosed -= OnDocumentClosedRevilink;
+                application.ControlledApplication.DocumentCreated -= OnDocumentCreatedRevilink;
+                application.ControlledApplication.DocumentChanged -= OnDocumentChangedRevilink;
                 application.Idling -= RevilinkIdlingEvent;
                 application.ViewActivated -= OnViewActivatedRevilink;
                 application.ControlledApplication.DocumentSavingAs -= OnDocumentSavingAsRevilink;
@@ -561,6 +561,8 @@ namespace ReviLink2k25n
                 // the unique-id parameter, so exported elements can be traced back to the model.
                 if ((cachedDoc != null) && (cachedDoc.Elementi.Count > 0))
                 {
+                    Transaction transaction = new Transaction(e.Document, "FileExporting");
+                    transaction.Start();
                     foreach (var elemento in cachedDoc.Elementi)
                     {
                         if ((elemento.Value == null) || (!elemento.Value.HasArticoli))
@@ -584,6 +586,7 @@ namespace ReviLink2k25n
                             Trace.Assert(false, ex.Message);
                         }
                     }
+                    transaction.Commit();
                 }
             }
             catch (Exception ex)
@@ -644,19 +647,19 @@ namespace ReviLink2k25n
                 transaction.Start("AddCustomParameters");
 
                 if ((parametriToAdd & ParametriMosaicoBit.ElementCommento) == ParametriMosaicoBit.ElementCommento)
-                    RawCreateProjectParameter(strParamComm, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, true, "Il parametro consente di aggiungere un COMMENTO agli elementi del disegno che verrà riportato nella finestra di assegnazione dati del plug-in e come descrizione dell'elemento esportato in Mosaico.");
+                    RawCreateProjectParameter(strParamComm, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, true, "Il parametro consente di aggiungere un COMMENTO agli elementi del disegno che verrà riportato nella finestra di assegnazione dati del plug-in e come descrizione dell'elemento esportato in Mosaico.", doc);
                 if ((parametriToAdd & ParametriMosaicoBit.ElementName) == ParametriMosaicoBit.ElementName)
-                    RawCreateProjectParameter(strParamElem, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare i riferimenti delle banche dati di Mosaico agli ELEMENTI utilizzati nel disegno.");
+                    RawCreateProjectParameter(strParamElem, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare i riferimenti delle banche dati di Mosaico agli ELEMENTI utilizzati nel disegno.", doc);
                 if ((parametriToAdd & ParametriMosaicoBit.FamilyName) == ParametriMosaicoBit.FamilyName)
-                    RawCreateProjectParameter(strParamFamily, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, false, false, "Il parametro consente di salvare i riferimenti delle banche dati di Mosaico ai TIPI di elementi utilizzati nel disegno.");
+                    RawCreateProjectParameter(strParamFamily, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, false, false, "Il parametro consente di salvare i riferimenti delle banche dati di Mosaico ai TIPI di elementi utilizzati nel disegno.", doc);
                 if ((parametriToAdd & ParametriMosaicoBit.UniqueId) == ParametriMosaicoBit.UniqueId)
-                    RawCreateProjectParameter(strParamId, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare i riferimenti univoci di Revit.");
+                    RawCreateProjectParameter(strParamId, SpecTypeId.String.Text, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare i riferimenti univoci di Revit.", doc);
                 // When the cost bit is not requested, an existing currency parameter with that
                 // name is removed, so the cost parameter is present only while its bit is set.
                 if ((parametriToAdd & ParametriMosaicoBit.Costo) == ParametriMosaicoBit.Costo)
-                    RawCreateProjectParameter(strParamC, SpecTypeId.Currency, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare il costo di ogni istanza.");
+                    RawCreateProjectParameter(strParamC, SpecTypeId.Currency, true, allCats, GroupTypeId.Data, true, false, "Il parametro consente di salvare il costo di ogni istanza.", doc);
                 else
-                    RawEraseProjectParameter(strParamC, SpecTypeId.Currency);
+                    RawEraseProjectParameter(strParamC, SpecTypeId.Currency, doc);
 
                 transaction.Commit();
                 // After the project parameters are committed, the shared parameter file is created
@@ -842,13 +845,14 @@ namespace ReviLink2k25n
             ForgeTypeId group,
             bool inst,              //(not a) type parameter
             bool userModifiable,
-            String description)
+            String description,
+            Document doc = null)    //null: the active document
         {
-            Document doc = CSGlobals.ActiveDocument;
+            doc = doc ?? CSGlobals.ActiveDocument;
             ControlledApplication app = CSGlobals.UIControlledApp.ControlledApplication;
             Func<String, int> funcCheckDefined = (String defName) =>
             {
-                DefinitionBindingMapIterator defIt = CSGlobals.ActiveDocument.ParameterBindings.ForwardIterator();
+                DefinitionBindingMapIterator defIt = doc.ParameterBindings.ForwardIterator();
                 int nParamDefinedCount = 0;
                 while (defIt.MoveNext())
                 {
@@ -886,12 +890,12 @@ namespace ReviLink2k25n
             Autodesk.Revit.DB.Binding binding = app.Create.NewTypeBinding(cats);
             if (inst)
                 binding = app.Create.NewInstanceBinding(cats);
-            CSGlobals.ActiveDocument.ParameterBindings.Insert(def, binding, group);
+            doc.ParameterBindings.Insert(def, binding, group);
         }
 
-        public bool RawEraseProjectParameter(string name, ForgeTypeId type)
+        public bool RawEraseProjectParameter(string name, ForgeTypeId type, Document doc = null)
         {
-            BindingMap map = CSGlobals.ActiveDocument.ParameterBindings;
+            BindingMap map = (doc ?? CSGlobals.ActiveDocument).ParameterBindings;
             DefinitionBindingMapIterator iterator = map.ForwardIterator();
             iterator.Reset();
             Definition def= null;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Syncfusion.XlsIO;
 using System;
 using System.Windows.Forms;
-using XDMessaging;
 using Newtonsoft.Json;
 
 namespace ReviLink2k25n

@@ -331,7 +331,7 @@ namespace ReviLink2k25n
                                 // instead.
                                 if (curElem is HostObjAttributes) continue;
                                 if (curElem is FamilySymbol) continue;
-                                Element typeElem = CSGlobals.GetTipoElemento(curElem);
+                                CSGlobals.TipoElemento typeElem = CSGlobals.GetTipoElemento(curElem);
                                 Parameter mosCostoParam = null;
                                 if (CSGlobals.GetMosaicoParameters(curElem, out mosCostoParam))
                                 {

@@ -1,8 +1,8 @@
 namespace ReviLink2k25n
 {
     /// <summary>
-    /// Each member is a distinct power of two, so values can be OR-ed into one mask; Nothing (0)
-    /// means no flag is set, and a new member needs the next free bit.
+    /// Each member but TutteLeUdm is a distinct power of two, so values can be OR-ed into one mask;
+    /// Nothing (0) means no flag is set, and a new member needs the next free bit.
     /// </summary>
     public enum ParametriMosaicoBit
     {
@@ -32,5 +32,6 @@ namespace ReviLink2k25n
         FamilyPrezzariRif = 524288, // 0x00080000
         ElementPrezzariRif = 1048576, // 0x00100000
         TAG = 2097152, // 0x00200000
+        TutteLeUdm = 4194303, // 0x003FFFFF: every flag above, Costo included
     }
 }
