@@ -63,10 +63,7 @@ namespace ReviLink2k25n
                 foreach (MosaicoParameter oldMpar in oldMpars.Parameters.Where(item => item.IsProjectParameter))
                 {
                     // A parameter removed, renamed or no longer marked loses its project parameter.
-                    // One whose rules now reach other categories loses it too, and is bound again
-                    // below on the new categories; an unchanged one keeps its binding.
-                    MosaicoParameter mpar = mpars.Parameters.FirstOrDefault(item => item.IsProjectParameter && item.Name == oldMpar.Name);
-                    if (mpar == null || !new HashSet<string>(mpar.ApplicableCategoryIds(doc)).SetEquals(oldMpar.ApplicableCategoryIds(doc)))
+                    if (!mpars.Parameters.Any(item => item.IsProjectParameter && item.Name == oldMpar.Name))
                         CSGlobals.RL.RawEraseProjectParameter(MosaicoParameter.GetProjectParameterName(true, oldMpar.Name), SpecTypeId.String.Text);
                 }
                 foreach (MosaicoParameter mpar in mpars.Parameters.Where(item => item.IsProjectParameter))

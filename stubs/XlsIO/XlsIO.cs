@@ -99,7 +99,7 @@ namespace Syncfusion.XlsIO
             public IRange Range => new Range(_ws.Range("A1"));
             public IRange this[string name] => new Range(_ws.Range(name));
             public IListObjects ListObjects => this;
-            // An empty sheet has no used range: A1, as XlsIO gives.
+            // An empty sheet has no used range: A1 stands for it.
             public IRange UsedRange => new Range(_ws.RangeUsed() ?? _ws.Range("A1"));
 
             public IListObject Create(string name, IRange range) => new ListObject(((Range)range).XL.CreateTable(name));
