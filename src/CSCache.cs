@@ -505,7 +505,7 @@ namespace ReviLink2k25n
             /// Every article in the info is checked on its height, width, length, unit price and
             /// quantity formulas.
             /// </summary>
-            void CheckFormulasParameters(Element elem, CSMosElemInfo infosE)
+            internal void CheckFormulasParameters(Element elem, CSMosElemInfo infosE)
             {
                 if (elem == null)
                     return;
@@ -527,9 +527,10 @@ namespace ReviLink2k25n
             void CheckFormulaParameters(Element elem, CSMosElemInfo.CSMosArtInfo artInfo, string formula)
             {
                 CSCache.CSDocCache doc = null;
-                // Getting the active document cache can itself start a full load when that cache
-                // is missing.
-                doc = CSGlobals.RL._Cache.GetOrCreateCachedDoc(CSGlobals.ActiveDocument);
+                // The cache of the element's document, not of the active one: a document opened
+                // after initialisation is loaded before ViewActivated makes it active. Getting it
+                // can itself start a full load when that cache is missing.
+                doc = CSGlobals.RL._Cache.GetOrCreateCachedDoc(elem.Document);
 
                 // Formula text is split on double quotes, so the odd-indexed pieces are the quoted
                 // names; for example, "Dimensioni-Altezza"*2 splits into an empty string,
@@ -576,9 +577,7 @@ namespace ReviLink2k25n
                             if (parameter == null)
                             {
                                 ElementId idType = elem.GetTypeId();
-                                // The type is looked up in the active document, not in the
-                                // document the element belongs to.
-                                ElementType type = CSGlobals.ActiveDocument.GetElement(idType) as ElementType;
+                                ElementType type = elem.Document.GetElement(idType) as ElementType;
                                 if (type != null)
                                 {
                                     parameter = type.GetParameters(paramName).FirstOrDefault(item =>
@@ -594,9 +593,9 @@ namespace ReviLink2k25n
                             // articles is reported once per use.
                             if (parameter == null)
                             {
-                                // Issues are added to the cache of the active document, fetched or
-                                // created at the top of this method, and not to the cache being
-                                // built for elem.
+                                // Issues are added to the cache of the element's document,
+                                // fetched or created at the top of this method, whose
+                                // ValidateFormulasParameters shows them.
                                 doc.IssueManager.AddFormulaParameterIssue(new CSFormulaParameterIssue()
                                 {
                                     Element = elem,

@@ -72,18 +72,24 @@ namespace ReviLink2k25n
                 }
 
                 // After the answer, following issues are resolved automatically from remembered
-                // replacements until one needs the user.
+                // replacements until one needs the user; those write stored parameters too, so
+                // inside a transaction as below.
+                Transaction transNothing = new Transaction(CurrentIssue.Element.Document, "ResolveParamsIssues");
+                transNothing.Start();
                 CurrentIssueIndex += 1;
                 while (ResolveCurrentIssue())
                 {
                     CurrentIssueIndex += 1;
                 }
+                transNothing.Commit();
                 return;
             }
 
             // Replacing writes stored parameters, which Revit only allows inside an open
             // transaction.
-            Transaction trans = new Transaction(CSGlobals.ActiveDocument, "ResolveParamsIssues");
+            // The issue's element may belong to a document not yet active (opened after
+            // initialisation), so its own document is used here and below.
+            Transaction trans = new Transaction(CurrentIssue.Element.Document, "ResolveParamsIssues");
             trans.Start();
             ResolveCurrentIssue(elemParamIndex - 1);
             CurrentIssueIndex += 1;
@@ -173,7 +179,7 @@ namespace ReviLink2k25n
                 IsTypeParameter = false,
             }));
 
-            Element elType = CSGlobals.ActiveDocument.GetElement(elemId);
+            Element elType = elem.Document.GetElement(elemId);
             if (elType != null)
             {
                 List<RevitPropInfo2> list2 = new List<RevitPropInfo2>();
@@ -295,7 +301,7 @@ namespace ReviLink2k25n
             ElementId typeId = CurrentIssue.Element.GetTypeId();
             // The type's stored settings are updated as well, so every element of that type sees
             // the new name.
-            if (CSGlobals.GetMosaicoParameters(CSGlobals.ActiveDocument.GetElement(typeId), out outParameter, false))
+            if (CSGlobals.GetMosaicoParameters(CurrentIssue.Element.Document.GetElement(typeId), out outParameter, false))
             {
                 if (outParameter.HasValue)
                 {

@@ -34,6 +34,10 @@ namespace ReviLink2k25n
 
             // Strategia: se non c'è cache, la ricreaiamo completamente da zero
             CSCache.CSDocCache cachedDocNew = new CSCache.CSDocCache();
+            // With no global cache the rebuilt cache is returned but not stored, so the next call
+            // scans the whole document again. It is stored before loading, as CSCache does, so the
+            // formula checks of the load find it and add their issues to it.
+            cache?.SetCachedDoc(doc, cachedDocNew);
             List<CSCache.CSElemCache> elementCaches = CreateCacheDoc(doc);
             
             foreach (CSCache.CSElemCache elem in elementCaches)
@@ -49,9 +53,6 @@ namespace ReviLink2k25n
             // Carica anche la struttura dei mosaico (parametri condivisi)
             cachedDocNew.LoadMosaicoParameters();
             
-            // With no global cache the rebuilt cache is returned but not stored, so the next call
-            // scans the whole document again.
-            cache?.SetCachedDoc(doc, cachedDocNew);
             return cachedDocNew;
         }
 
@@ -317,6 +318,9 @@ namespace ReviLink2k25n
                     // half-loaded.
                     if (!elemCache._InfosE.LoadFromString(mosaicoCodiceE, false))
                         elemCache._UniqueId = "";
+                    // As in the CSElemCache constructor: formulas naming parameters the element
+                    // lacks become issues, shown once the load is done.
+                    elemCache.CheckFormulasParameters(elem, elemCache._InfosE);
                 }
 
                 // Carica il codice mosaico del tipo se disponibile
@@ -325,6 +329,7 @@ namespace ReviLink2k25n
                     elemCache._InfosT = new CSMosElemInfo();
                     if (!elemCache._InfosT.LoadFromString(mosaicoCodiceT, false))
                         elemCache._UniqueId = "";
+                    elemCache.CheckFormulasParameters(elem, elemCache._InfosT);
                 }
                 
                 // Se tutto è ok, ritorna la cache

@@ -296,6 +296,7 @@ namespace ReviLink2k25n
 									double dblConverted = CSGlobals.ConvertFromInternalUnits((double)dblRawVal, RevitPrm.GetUnitTypeId());
 									
 									//aggiunta del dato al nodo
+									strParamValue = dblConverted.ToString();
 									rpi = new RevitPropInfo(strParamName, dblConverted);
 								}
 							}

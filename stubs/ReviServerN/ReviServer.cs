@@ -4,6 +4,9 @@
 //   Listino.txt  price list, one "tipoDb|idArticolo|prezzo" a line ('.' decimal point);
 //   Scelta.txt   what Mosaico's user picks on AssignDataToElems: line 1 the data string for the elements,
 //                line 2 the data string for their types, lines 3-10 the eight text fields (";|" a line break);
+//   Sostituzioni.txt  the items Mosaico's user has replaced in its archives, one "old=new" a line: an
+//                article "tipoDb|idArticolo|idTipologia", a specification "tipoDb|guid"; generating the
+//                computo or the capitolato hands back the replacements of the items it was sent;
 //   Documenti/   the documents written by the licensed operations.
 // The licensed operations answer 3, as an unlicensed Mosaico does, unless code sets Licensed.
 using System;
@@ -93,7 +96,8 @@ namespace ReviServerN.Stub
             new Thread(() => { Thread.Sleep(1000); Write(strInfosFileName, reply); }) { IsBackground = true }.Start();
         }
 
-        // Computo: the request kept as Documenti/Computo.txt; answer: no remapping, then the elements.
+        // Computo: the request kept as Documenti/Computo.txt; answer: the replaced articles sent (old tipoDb,
+        // idTipologia, idArticolo, new tipoDb, idArticolo, idTipologia), then the elements.
         public void GeneraCmpCnt(string strInfosFileName, ref uint pOperationResult)
         {
             if (!Licensed) { pOperationResult = 3; return; }
@@ -101,7 +105,10 @@ namespace ReviServerN.Stub
             Lines request = new Lines(strInfosFileName);
             request.SkipList(4); // livelli
             request.SkipList(2); // fasi
-            List<string> answer = new List<string> { "0" };
+            Dictionary<string, string> sostituzioni = Sostituzioni();
+            HashSet<string> sostituiti = new HashSet<string>();
+            List<string> remap = new List<string>();
+            List<string> answer = new List<string>();
             while (request.Next() == "1")
             {
                 string elemento = request.Next();
@@ -110,11 +117,23 @@ namespace ReviServerN.Stub
                 request.SkipList(2); // categorie
                 request.Skip(4);     // livello, fase di creazione, fase di demolizione, workset
                 request.SkipList(2); // parametri Mosaico
-                request.Skip(6);     // parti, articoli, tipo, nome del tipo, articoli del tipo
+                request.Skip(2);     // parti
+                string articoli = request.Next();
+                request.Skip(2);     // tipo, nome del tipo
+                foreach (string[] f in Articoli(articoli).Concat(Articoli(request.Next())))
+                {
+                    string vecchio = string.Join("|", f.Take(3));
+                    if (sostituzioni.TryGetValue(vecchio, out string nuovo) && sostituiti.Add(vecchio))
+                    {
+                        string[] n = nuovo.Split('|');
+                        remap.AddRange(new[] { "1", f[0], f[2], f[1], n[0], n[1], n[2] });
+                    }
+                }
                 answer.AddRange(new[] { "1", elemento, id });
             }
             answer.Add("0");
-            Write(strInfosFileName, answer);
+            remap.Add("0");
+            Write(strInfosFileName, remap.Concat(answer));
             pOperationResult = 1;
         }
 
@@ -126,12 +145,24 @@ namespace ReviServerN.Stub
             pOperationResult = 1;
         }
 
-        // Capitolato: the request kept as Documenti/Capitolato.txt; answer: no remapping.
+        // Capitolato: the request kept as Documenti/Capitolato.txt; answer: the replaced specifications sent
+        // (old tipoDb, guid, new tipoDb, guid).
         public void GeneraCap(string strInfosFileName, ref uint pOperationResult)
         {
             if (!Licensed) { pOperationResult = 3; return; }
             Keep(strInfosFileName, "Capitolato.txt");
-            Write(strInfosFileName, new[] { "0" });
+            Lines request = new Lines(strInfosFileName);
+            Dictionary<string, string> sostituzioni = Sostituzioni();
+            List<string> answer = new List<string>();
+            while (request.Next() == "1")
+            {
+                string tipoDb = request.Next();
+                string guid = request.Next();
+                if (sostituzioni.TryGetValue(tipoDb + "|" + guid, out string nuovo))
+                    answer.AddRange(new[] { "1", tipoDb, guid }.Concat(nuovo.Split('|')));
+            }
+            answer.Add("0");
+            Write(strInfosFileName, answer);
             pOperationResult = 1;
         }
 
@@ -151,7 +182,8 @@ namespace ReviServerN.Stub
             pOperationResult = 1;
         }
 
-        // Answers the elements of Documenti/QS.txt: 1 / kind / UniqueId / name / family / data string, then 0.
+        // Answers the types of the elements of Documenti/QS.txt, whose data the add-in writes into the types:
+        // 1 / kind / UniqueId / name / family / data string, then 0.
         public void ImportQS(string strInfosFileName, ref uint pOperationResult)
         {
             if (!Licensed) { pOperationResult = 3; return; }
@@ -164,13 +196,17 @@ namespace ReviServerN.Stub
                 file.SkipList(2); // fasi
                 while (file.Next() == "1")
                 {
-                    answer.Add("1");
-                    answer.AddRange(Enumerable.Range(0, 4).Select(i => file.Next())); // tipo, UniqueId, nome, famiglia
+                    file.Skip(4);     // tipo, UniqueId, nome, famiglia dell'elemento
                     file.SkipList(2); // categorie
                     file.Skip(3);     // livello, fase di creazione, fase di demolizione
                     file.SkipList(2); // parametri
-                    answer.Add(file.Next() + file.Next() + file.Next() + file.Next());
-                    file.Skip(8);     // tipo
+                    file.Skip(4);     // dati dell'elemento
+                    string uniqueId = file.Next();
+                    answer.Add("1");
+                    answer.Add(file.Next());                                             // tipo
+                    answer.Add(uniqueId);
+                    answer.AddRange(Enumerable.Range(0, 2).Select(i => file.Next()));   // nome, famiglia
+                    answer.Add(string.Concat(Enumerable.Range(0, 4).Select(i => file.Next()))); // dati del tipo
                 }
             }
             answer.Add("0");
@@ -206,19 +242,35 @@ namespace ReviServerN.Stub
             return prezzi;
         }
 
-        // Articles "[1!A!1!§tipoDb|idArticolo|idTipologia|PU|Lun|Lar|Alt|Qta|FmtQta§...": each adds unit price
-        // (PU, else the price list) times quantity (Qta, else the product of the Lun, Lar, Alt given).
+        private static Dictionary<string, string> Sostituzioni()
+        {
+            Dictionary<string, string> sostituzioni = new Dictionary<string, string>();
+            string file = Path.Combine(Folder, "Sostituzioni.txt");
+            if (File.Exists(file))
+            {
+                foreach (string line in File.ReadAllLines(file, Cp1252))
+                {
+                    string[] f = line.Split('=');
+                    if (f.Length == 2)
+                        sostituzioni[f[0].Trim()] = f[1].Trim();
+                }
+            }
+            return sostituzioni;
+        }
+
+        // The items of an article section "[1!A!1!§tipoDb|idArticolo|idTipologia|PU|Lun|Lar|Alt|Qta|FmtQta§...".
+        private static IEnumerable<string[]> Articoli(string articoli)
+        {
+            return articoli.Split('§').Select(articolo => articolo.Split('|')).Where(f => f.Length == 9);
+        }
+
+        // Each article adds unit price (PU, else the price list) times quantity (Qta, else the product of
+        // the Lun, Lar, Alt given).
         private static double Costo(string articoli, Dictionary<string, double> prezzi)
         {
             double costo = 0;
-            int inizio = articoli.IndexOf('§');
-            if (inizio < 0)
-                return 0;
-            foreach (string articolo in articoli.Substring(inizio + 1).Split('§'))
+            foreach (string[] f in Articoli(articoli))
             {
-                string[] f = articolo.Split('|');
-                if (f.Length != 9)
-                    continue;
                 double prezzo;
                 if (f[3].Trim() != "")
                     prezzo = Formula(f[3]);

@@ -1,20 +1,158 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using ReviLink2k25n.Example;
 using Xunit;
 
 namespace ReviLink2k25n.Tests
 {
+    /// <summary>
+    /// The add-in's start (issue 3: ribbon, events, cost toggle, updater) and the slips of
+    /// CSReviLink.cs (issue 7: 3, 4, 5). In Esempio.json the wall type 500 prices 38.50 a square
+    /// metre of each wall (walls of 15 and 12 m²) and wall 1002 adds 12 a metre of its 4 m length:
+    /// 577.50 + 510.00 = 1087.50.
+    /// </summary>
     public class StartupTests
     {
+        private static readonly string[] Commands =
+        {
+            "CSCmdInit", "CSCmdMosaico", "CSCmdOpzioni", "CSCmdAssocia", "CSCmdElemsReport", "CSCmdCopia",
+            "CSCmdConvertFrm", "CSCmdParametri", "CSCmdGeneraCmpCnt", "CSCmdGeneraCap", "CSCmdGeneraSic",
+            "CSCmdGeneraMan", "CSCmdExportQS", "CSCmdImportQS", "CSCmdExportXlsx", "CSCmdGenera", "CSCmdParametroCosto",
+        };
+
         [Fact]
-        public void Probe()
+        public void StartupBuildsRibbonAndSubscribesEvents()
         {
             Session.Open();
-            using (Dialogs d = Dialogs.Click("OK"))
+            // The tab holds a button for each command, each naming a command and an availability class.
+            PushButton[] buttons = Session.Host.Buttons().ToArray();
+            Assert.Equal(Commands.Select(c => "ReviLink2k25n." + c).OrderBy(c => c), buttons.Select(b => b.ClassName).OrderBy(c => c));
+            foreach (PushButton b in buttons)
             {
-                System.Windows.Forms.MessageBox.Show("ciao", "titolo");
-                Assert.Equal("", string.Join("\n", d.Seen) + Session.Host.ImportoTotale);
+                Assembly addIn = Assembly.LoadFrom(b.AssemblyName);
+                Assert.True(typeof(IExternalCommand).IsAssignableFrom(addIn.GetType(b.ClassName)), b.ClassName);
+                Assert.True(typeof(IExternalCommandAvailability).IsAssignableFrom(addIn.GetType(b.AvailabilityClassName)), b.ClassName);
             }
+            Assert.Contains(buttons, b => b.ItemText == "Parametri Mosaico");
+            RibbonPanel utilita = Session.Host.UIControlledApp.GetRibbonPanels(RevitHost.TabName).Single(p => p.Name == "Utilità");
+            Assert.Contains(utilita.GetItems(), i => i is Autodesk.Revit.UI.TextBox && i.Name == "Importo totale");
+            Assert.Contains(utilita.GetItems(), i => i is PushButton && i.ItemText == "Mosaico-Costo\nOff");
+
+            // A model opened after initialisation (DocumentOpened) gets the Mosaico parameters.
+            Document doc = Session.Open();
+            foreach (string name in new[] { "Mosaico - Commento Elementi", "Mosaico - UniqueId", "Mosaico - Costo" })
+                Assert.NotEmpty(doc.GetElement(new ElementId(1101)).GetParameters(name));
+            // Its view shown (ViewActivated), the idle (Idling) writes its total.
+            Session.Host.Idle(2);
+            Assert.Contains("1.087,50", Session.Host.ImportoTotale);
+            // An element's change (DocumentChanged) is priced again: 20 instead of 12 a metre.
+            Assert.Equal(TransactionStatus.Committed, Session.Host.SetParameter(1002, "Mosaico - Riferimenti Elementi", "[1!A!1!§0|1002|1|20|\"Dimensioni-Lunghezza\"| | | | "));
+            Session.Host.Idle(2);
+            Assert.Contains("1.119,50", Session.Host.ImportoTotale);
+        }
+
+        [Fact]
+        public void CostButtonTogglesWritingTheCostParameter()
+        {
+            Session.Open();
+            try
+            {
+                // Off: the idle prices the walls but writes no cost.
+                Session.Host.Idle(2);
+                Assert.Equal(0.0, Cost(1001));
+                Assert.Equal(Result.Succeeded, Session.Press("Mosaico-Costo Off"));
+                Assert.Contains(Session.Host.Buttons(), b => b.ItemText == "Mosaico-Costo\nOn");
+                // On: the next pricing (Enter rebuilds the cache) writes each wall's amount.
+                Session.Host.Enter();
+                Session.Host.Idle(2);
+                Assert.Equal(577.5, Cost(1001), 6);
+                Assert.Equal(510.0, Cost(1002), 6);
+            }
+            finally
+            {
+                if (Session.Host.Buttons().Any(b => b.ItemText == "Mosaico-Costo\nOn"))
+                    Session.Press("Mosaico-Costo On");
+            }
+            Assert.Contains(Session.Host.Buttons(), b => b.ItemText == "Mosaico-Costo\nOff");
+        }
+
+        [Fact]
+        public void ChangingAnElementWaitingForMosaicoEndsTheWait()
+        {
+            Session.Open();
+            Session.Host.Select(new long[] { 1001 });
+            using (Dialogs.Click("OK"))
+            {
+                Assert.Equal(Result.Succeeded, Session.Press("Assegna"));
+                // Mosaico answers a second later: meanwhile "Assegna" is greyed...
+                Assert.False(Available("Assegna"));
+                // ...and stays so when an element not sent changes...
+                Session.Host.SetParameter(1101, "Commenti", "solaio");
+                Assert.False(Available("Assegna"));
+                // ...but not once a sent one changes.
+                Session.Host.SetParameter(1001, "Commenti", "muro");
+                Assert.True(Available("Assegna"));
+                // The answer arrives and is read back, so nothing stays pending.
+                Session.Host.Idle(2);
+            }
+        }
+
+        [Fact]
+        public void ChangingATypeRecalculatesItsInstances()
+        {
+            Session.Open();
+            Session.Host.Idle(2);
+            Assert.Contains("1.087,50", Session.Host.ImportoTotale);
+            // The type's price 100 instead of 38.50 a square metre: 1500 + 1200 + 48.
+            Assert.Equal(TransactionStatus.Committed, Session.Host.SetParameter(500, "Mosaico - Riferimenti Tipi", "[1!A!0!§0|1001|1|100|\"Dimensioni-Area\"| | | | "));
+            Session.Host.Idle(2);
+            Assert.Contains("2.748,00", Session.Host.ImportoTotale);
+        }
+
+        [Fact]
+        public void ExportWritesUniqueIdOfElementsWithArticles()
+        {
+            Session.Open();
+            Session.Host.Export();
+            Assert.Equal(Session.Element(1001).UniqueId, Session.Value(1001, "Mosaico - UniqueId"));
+            Assert.Equal(Session.Element(1002).UniqueId, Session.Value(1002, "Mosaico - UniqueId"));
+            Assert.True(string.IsNullOrEmpty(Session.Value(1101, "Mosaico - UniqueId")));
+        }
+
+        [Fact]
+        public void DocumentOpenedWhileAnotherIsActiveGetsMosaicoParameters()
+        {
+            Session.Open();
+            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
+            File.Copy(Path.Combine(Session.Folder, "Models", "Esempio.json"), copy);
+            // Opened as a second document: the first one stays the active document.
+            Document second = Session.Host.UIControlledApp.UIApplication.Application.OpenDocumentFile(copy);
+            try
+            {
+                foreach (string name in new[] { "Mosaico - Commento Elementi", "Mosaico - UniqueId", "Mosaico - Costo" })
+                    Assert.NotEmpty(second.GetElement(new ElementId(1001)).GetParameters(name));
+            }
+            finally
+            {
+                second.Close(false);
+            }
+        }
+
+        private static double Cost(long id)
+        {
+            return Session.Element(id).GetParameters("Mosaico - Costo").Single().AsDouble();
+        }
+
+        /// <summary>Whether the button is enabled, as Revit asks its availability class to grey it.</summary>
+        private static bool Available(string caption)
+        {
+            PushButton button = Session.Host.Buttons().First(b => b.ItemText.Replace("\n", " ") == caption);
+            IExternalCommandAvailability availability = (IExternalCommandAvailability)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.AvailabilityClassName);
+            return availability.IsCommandAvailable(Session.Host.UIControlledApp.UIApplication, new CategorySet());
         }
     }
 }
