@@ -20,13 +20,13 @@ namespace ReviLink2k25n
 
         /// <summary>
         /// Once an element sent to Mosaico is changed or deleted, the pending assignment no longer
-        /// matches the drawing: the wait ends, as when the answer arrives, and the assign command is
-        /// available again.
+        /// matches the drawing: the wait ends as when the watched file is deleted (its answer is no
+        /// longer applied), and the assign command is available again.
         /// </summary>
         public void Execute(UpdaterData data)
         {
             if (data.GetModifiedElementIds().Concat(data.GetDeletedElementIds()).Any(CSCmdAssocia.IsProtectedElement))
-                CSCmdAssocia.ClearProtectedElements();
+                CSGlobals.RL.OnFileWatchedDeleted(null, null);
         }
 
         public string GetAdditionalInformation()

@@ -962,7 +962,7 @@ namespace ReviLink2k25n
             _fileSystemWatcher.EnableRaisingEvents = true;
         }
 
-        private void OnFileWatchedDeleted(object sender, FileSystemEventArgs e)
+        internal void OnFileWatchedDeleted(object sender, FileSystemEventArgs e)
         {
             _fileSystemWatcher.EnableRaisingEvents = false;
             CSCmdAssocia.ClearProtectedElements();

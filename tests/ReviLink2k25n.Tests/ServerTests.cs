@@ -179,7 +179,7 @@ namespace ReviLink2k25n.Tests
         }
 
         /// <summary>A file of the stand-in's, in its folder, until disposed.</summary>
-        private static IDisposable StandInFile(string name, params string[] lines)
+        internal static IDisposable StandInFile(string name, params string[] lines)
         {
             string path = Path.Combine(Session.Folder, name);
             File.WriteAllLines(path, lines, Cp1252);

@@ -85,6 +85,8 @@ namespace ReviLink2k25n.Tests
         {
             Session.Open();
             Session.Host.Select(new long[] { 1001 });
+            const string elemento = "[1!A!0!§0|7|3|2| | | |4| ";
+            using (ServerTests.StandInFile("Scelta.txt", elemento, "", "", "", "", "", "", "", "", ""))
             using (Dialogs.Click("OK"))
             {
                 Assert.Equal(Result.Succeeded, Session.Press("Assegna"));
@@ -96,9 +98,15 @@ namespace ReviLink2k25n.Tests
                 // ...but not once a sent one changes.
                 Session.Host.SetParameter(1001, "Commenti", "muro");
                 Assert.True(Available("Assegna"));
-                // The answer arrives and is read back, so nothing stays pending.
+                // The answer that arrives then is not written.
+                Session.Host.Idle(2);
+                Assert.True(string.IsNullOrEmpty(Session.Value(1001, "Mosaico - Riferimenti Elementi")));
+                // Assigned again, the new wait holds until its answer arrives, and that is written.
+                Assert.Equal(Result.Succeeded, Session.Press("Assegna"));
+                Assert.False(Available("Assegna"));
                 Session.Host.Idle(2);
             }
+            Assert.Equal(elemento, Session.Value(1001, "Mosaico - Riferimenti Elementi"));
         }
 
         [Fact]
