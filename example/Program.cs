@@ -14,8 +14,11 @@ namespace ReviLink2k25n.Example
     ///   invio                     presses Enter in the "Importo totale" box
     ///   esporta                   exports
     ///   salva out.json            saves as a file
+    ///   apri altro.json           opens another model, which becomes the active one
+    ///   nuovo                     creates a new project and shows its view
+    ///   vista                     prints the selection and the active view's temporary isolation
     /// The add-in is the one named by ReviLink2k25n.addin beside this program; after the steps the
-    /// model is closed and Revit shuts down.
+    /// open models are closed and Revit shuts down.
     /// </summary>
     public static class Program
     {
@@ -24,7 +27,7 @@ namespace ReviLink2k25n.Example
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("uso: ReviLinkExample modello.json [premi \"caption\" | seleziona id,id | imposta id \"parametro\" valore | attendi secondi | invio | esporta | salva file] ...");
+                Console.Error.WriteLine("uso: ReviLinkExample modello.json [premi \"caption\" | seleziona id,id | imposta id \"parametro\" valore | attendi secondi | invio | esporta | salva file | apri modello.json | nuovo | vista] ...");
                 return 2;
             }
 
@@ -77,6 +80,22 @@ namespace ReviLink2k25n.Example
                         string path = args[i++];
                         Console.WriteLine("salva " + path);
                         host.SaveAs(path);
+                        break;
+                    case "apri":
+                        string model = args[i++];
+                        host.Open(model);
+                        Console.WriteLine("aperto " + model);
+                        break;
+                    case "nuovo":
+                        Console.WriteLine("nuovo: " + host.New().Title);
+                        break;
+                    case "vista":
+                        Console.WriteLine("vista");
+                        UIDocument uiDoc = host.UIControlledApp.UIApplication.ActiveUIDocument;
+                        Autodesk.Revit.DB.View view = uiDoc.ActiveView;
+                        Console.WriteLine("  selezionati: " + string.Join(",", uiDoc.Selection.GetElementIds().Select(e => e.Value)));
+                        Console.WriteLine("  elementi isolati: " + string.Join(",", view.TemporaryIsolatedElementIds.Select(e => e.Value)));
+                        Console.WriteLine("  categorie isolate: " + string.Join(", ", view.TemporaryIsolatedCategoryIds.Select(c => Autodesk.Revit.DB.Category.GetCategory(uiDoc.Document, c).Name)));
                         break;
                     default:
                         Console.Error.WriteLine("passo sconosciuto: " + step);

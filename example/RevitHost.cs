@@ -12,9 +12,9 @@ using Autodesk.Revit.UI;
 namespace ReviLink2k25n.Example
 {
     /// <summary>
-    /// Revit's part, and no more: loads the add-in named by its manifest, opens a model, and does
-    /// what a user does in Revit (ribbon buttons, selection, a parameter edit, idle time, the total
-    /// box, export, save as, close), raising the events Revit raises.
+    /// Revit's part, and no more: loads the add-in named by its manifest, opens models or creates a
+    /// project, and does what a user does in Revit (ribbon buttons, selection, a parameter edit, idle
+    /// time, the total box, export, save as, close), raising the events Revit raises.
     /// </summary>
     public class RevitHost
     {
@@ -40,11 +40,20 @@ namespace ReviLink2k25n.Example
         }
 
         /// <summary>
-        /// Opens the model file (DocumentOpened) and shows its view (ViewActivated).
+        /// Opens the model file (DocumentOpened) and shows its view (ViewActivated): it becomes the
+        /// active document, and those opened before stay open.
         /// </summary>
         public Document Open(string modelPath)
         {
             Document = UIControlledApp.UIApplication.Application.OpenDocumentFile(modelPath);
+            UIControlledApp.RaiseViewActivated(Document);
+            return Document;
+        }
+
+        /// <summary>Creates a new project (DocumentCreated) and shows its view (ViewActivated).</summary>
+        public Document New()
+        {
+            Document = UIControlledApp.UIApplication.Application.NewProjectDocument(UnitSystem.Metric);
             UIControlledApp.RaiseViewActivated(Document);
             return Document;
         }
@@ -167,10 +176,11 @@ namespace ReviLink2k25n.Example
             Document.SaveAs(Path.GetFullPath(path));
         }
 
-        /// <summary>Closes the model (DocumentClosing, DocumentClosed).</summary>
+        /// <summary>Closes every open model (DocumentClosing, DocumentClosed).</summary>
         public void Close()
         {
-            Document.Close(false);
+            foreach (Document doc in UIControlledApp.UIApplication.Application.Documents)
+                doc.Close(false);
             Document = null;
         }
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
+using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.ApplicationServices
 {
@@ -25,6 +26,22 @@ namespace Autodesk.Revit.ApplicationServices
             Document doc = ModelFile.Read(this, fileName);
             DocumentList.Add(doc);
             ControlledApplication.OnDocumentOpened(new DocumentOpenedEventArgs(doc));
+            return doc;
+        }
+
+        private int _newProjects;
+
+        /// <summary>
+        /// Creates a project from no template, as a model file without elements gives it (project information
+        /// and a view) in the units of the unit system, untitled ("Progetto1", ...), then raises DocumentCreated.
+        /// </summary>
+        public Document NewProjectDocument(UnitSystem unitSystem)
+        {
+            JObject units = unitSystem == UnitSystem.Imperial ? new JObject { ["Length"] = "Feet", ["Area"] = "SquareFeet", ["Volume"] = "CubicFeet" } : new JObject();
+            Document doc = ModelFile.Read(this, new JObject { ["units"] = units }, "");
+            doc.Title = "Progetto" + ++_newProjects;
+            DocumentList.Add(doc);
+            ControlledApplication.OnDocumentCreated(new DocumentCreatedEventArgs(doc));
             return doc;
         }
     }
@@ -73,6 +90,7 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         internal void OnDocumentOpened(DocumentOpenedEventArgs e) { DocumentOpened?.Invoke(Application, e); }
+        internal void OnDocumentCreated(DocumentCreatedEventArgs e) { DocumentCreated?.Invoke(Application, e); }
         internal void OnDocumentClosing(DocumentClosingEventArgs e) { DocumentClosing?.Invoke(Application, e); }
         internal void OnDocumentClosed(DocumentClosedEventArgs e) { DocumentClosed?.Invoke(Application, e); }
         internal void OnDocumentSavingAs(DocumentSavingAsEventArgs e) { DocumentSavingAs?.Invoke(Application, e); }

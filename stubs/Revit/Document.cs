@@ -34,7 +34,7 @@ namespace Autodesk.Revit.DB
 
         public ApplicationServices.Application Application { get; }
         public string PathName { get; private set; }
-        public string Title { get; private set; }
+        public string Title { get; internal set; }
         public bool IsFamilyDocument { get; internal set; }
         public Settings Settings { get; }
         public BindingMap ParameterBindings { get; }

@@ -58,6 +58,8 @@ namespace Autodesk.Revit.DB
 
     public enum PartsVisibility { Unset = -1, ShowPartsOnly = 0, ShowOriginalOnly = 1, ShowPartsAndOriginal = 2 }
 
+    public enum UnitSystem { Imperial = 0, Metric = 1 }
+
     public enum TemporaryViewMode { TemporaryHideIsolate = 1, RevealHiddenElements = 2, WorksharingDisplay = 3 }
 
     public enum TransactionStatus { Uninitialized = 0, Started = 1, RolledBack = 2, Committed = 3, Pending = 4, Error = 5, Proceed = 6 }

@@ -14,8 +14,12 @@ namespace Autodesk.Revit.DB
     {
         internal static Document Read(ApplicationServices.Application app, string fileName)
         {
-            JObject root = JObject.Parse(File.ReadAllText(fileName));
-            Document doc = new Document(app, Path.GetFullPath(fileName));
+            return Read(app, JObject.Parse(File.ReadAllText(fileName)), Path.GetFullPath(fileName));
+        }
+
+        internal static Document Read(ApplicationServices.Application app, JObject root, string pathName)
+        {
+            Document doc = new Document(app, pathName);
             doc.IsFamilyDocument = (bool?)root["isFamilyDocument"] ?? false;
             doc.ComputeVolumes = (bool?)root["computeVolumes"] ?? false;
 

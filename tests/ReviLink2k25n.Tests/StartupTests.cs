@@ -150,6 +150,16 @@ namespace ReviLink2k25n.Tests
             }
         }
 
+        [Fact]
+        public void NewProjectGetsMosaicoParameters()
+        {
+            Session.Open();
+            // A project created after initialisation (DocumentCreated) gets them too.
+            Document doc = Session.Host.New();
+            foreach (string name in new[] { "Mosaico - Commento Elementi", "Mosaico - UniqueId", "Mosaico - Costo" })
+                Assert.NotEmpty(doc.ProjectInformation.GetParameters(name));
+        }
+
         private static double Cost(long id)
         {
             return Session.Element(id).GetParameters("Mosaico - Costo").Single().AsDouble();
