@@ -527,9 +527,8 @@ namespace ReviLink2k25n
             void CheckFormulaParameters(Element elem, CSMosElemInfo.CSMosArtInfo artInfo, string formula)
             {
                 CSCache.CSDocCache doc = null;
-                // The cache of the element's document, not of the active one: a document opened
-                // after initialisation is loaded before ViewActivated makes it active. Getting it
-                // can itself start a full load when that cache is missing.
+                // Getting the cache of the element's document can itself start a full load when
+                // that cache is missing.
                 doc = CSGlobals.RL._Cache.GetOrCreateCachedDoc(elem.Document);
 
                 // Formula text is split on double quotes, so the odd-indexed pieces are the quoted

@@ -198,26 +198,14 @@ namespace ReviLink2k25n
         }
 
         /// <summary>
-        /// Apre ParametroMosaicoDlg sul parametro; false se annullato. The dialog opens again
-        /// while the name is empty or taken by another parameter, since the name gives the
-        /// "Mosaico - Name" project parameter and keys the exported list.
+        /// Apre ParametroMosaicoDlg sul parametro; false se annullato.
         /// </summary>
         private bool EditMosaicoParameter(MosaicoParameter mpar)
         {
-            while (true)
+            using (ParametroMosaicoDlg dlg = new ParametroMosaicoDlg())
             {
-                using (ParametroMosaicoDlg dlg = new ParametroMosaicoDlg())
-                {
-                    dlg.MosaicoParameter = mpar;
-                    if (dlg.ShowDialog(this) != DialogResult.OK)
-                        return false;
-                }
-                if (string.IsNullOrWhiteSpace(mpar.Name))
-                    MessageBox.Show("Il nome del parametro non può essere vuoto", "Parametri Mosaico");
-                else if (_mosaicoParameters.GetMosaicoParameterNames().Any(item => item.Key != mpar.Id && item.Value == mpar.Name))
-                    MessageBox.Show(String.Format("Esiste già un parametro Mosaico \"{0}\"", mpar.Name), "Parametri Mosaico");
-                else
-                    return true;
+                dlg.MosaicoParameter = mpar;
+                return dlg.ShowDialog(this) == DialogResult.OK;
             }
         }
 

@@ -87,8 +87,7 @@ namespace ReviLink2k25n
 
             // Replacing writes stored parameters, which Revit only allows inside an open
             // transaction.
-            // The issue's element may belong to a document not yet active (opened after
-            // initialisation), so its own document is used here and below.
+            // The transaction is on the issue's element's own document, as below.
             Transaction trans = new Transaction(CurrentIssue.Element.Document, "ResolveParamsIssues");
             trans.Start();
             ResolveCurrentIssue(elemParamIndex - 1);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -27,21 +26,19 @@ namespace ReviLink2k25n
             return elem.GetOrderedParameters();
         }
 
-        // Reading a room can throw (for example on a document whose rooms are out of date): the
-        // instance then counts as having no room.
         public static Room Ext_GetRoom(this FamilyInstance fi)
         {
-            try { return fi.Room; } catch (Exception) { return null; }
+            return fi.Room;
         }
 
         public static Room Ext_GetFromRoom(this FamilyInstance fi)
         {
-            try { return fi.FromRoom; } catch (Exception) { return null; }
+            return fi.FromRoom;
         }
 
         public static Room Ext_GetToRoom(this FamilyInstance fi)
         {
-            try { return fi.ToRoom; } catch (Exception) { return null; }
+            return fi.ToRoom;
         }
     }
 }

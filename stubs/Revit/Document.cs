@@ -110,7 +110,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Document> _docs;
         internal DocumentSet(IEnumerable<Document> docs) { _docs = docs.ToList(); }
         public int Size { get { return _docs.Count; } }
-        public bool IsEmpty { get { return _docs.Count == 0; } }
         public IEnumerator GetEnumerator() { return _docs.GetEnumerator(); }
     }
 
@@ -142,7 +141,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<Category> Items;
         internal CategoryNameMap(List<Category> items) { Items = items; }
         public bool IsEmpty { get { return Items.Count == 0; } }
-        public int Size { get { return Items.Count; } }
         public IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
     }
 
@@ -201,8 +199,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Category> _items = new List<Category>();
         public CategorySet() { }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public bool Insert(Category item)
         {
             if (Contains(item.Id))
@@ -218,9 +214,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Element> _items = new List<Element>();
         public ElementSet() { }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
-        public bool Insert(Element element) { if (_items.Contains(element)) return false; _items.Add(element); return true; }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -228,8 +221,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Phase> _items;
         internal PhaseArray(IEnumerable<Phase> items) { _items = items.ToList(); }
-        public int Size { get { return _items.Count; } }
-        public bool IsEmpty { get { return _items.Count == 0; } }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
 
@@ -274,10 +265,7 @@ namespace Autodesk.Revit.DB
             _name = name;
         }
 
-        public string GetName() { return _name; }
-        public TransactionStatus GetStatus() { return _status; }
         public bool HasStarted() { return _status == TransactionStatus.Started; }
-        public bool HasEnded() { return _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack; }
 
         public TransactionStatus Start(string name)
         {
@@ -348,7 +336,6 @@ namespace Autodesk.Revit.DB
         }
         internal readonly AddInId AddInId;
         internal readonly Guid Guid;
-        public AddInId GetAddInId() { return AddInId; }
         public Guid GetGUID() { return Guid; }
     }
 
@@ -363,19 +350,14 @@ namespace Autodesk.Revit.DB
 
     public class UpdaterData
     {
-        private readonly Document _doc;
-        private readonly List<ElementId> _added, _modified, _deleted;
+        private readonly List<ElementId> _modified, _deleted;
 
-        internal UpdaterData(Document doc, List<ElementId> added, List<ElementId> modified, List<ElementId> deleted)
+        internal UpdaterData(List<ElementId> modified, List<ElementId> deleted)
         {
-            _doc = doc;
-            _added = added;
             _modified = modified;
             _deleted = deleted;
         }
 
-        public Document GetDocument() { return _doc; }
-        public ICollection<ElementId> GetAddedElementIds() { return _added.ToList(); }
         public ICollection<ElementId> GetModifiedElementIds() { return _modified.ToList(); }
         public ICollection<ElementId> GetDeletedElementIds() { return _deleted.ToList(); }
     }
@@ -406,15 +388,6 @@ namespace Autodesk.Revit.DB
             Current.Triggers[updater] = new List<Trigger>();
         }
 
-        public static void UnregisterUpdater(UpdaterId id)
-        {
-            IUpdater updater = Find(id);
-            if (updater == null)
-                throw new ArgumentException("No updater with this id is registered.");
-            Current.Updaters.Remove(updater);
-            Current.Triggers.Remove(updater);
-        }
-
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
             IUpdater updater = Find(id);
@@ -443,7 +416,7 @@ namespace Autodesk.Revit.DB
                 List<ElementId> modified = t.Modified.Where(id => triggers.Any(tr => tr.Change == ChangeType.Any && Passes(tr.Filter, doc, id))).ToList();
                 List<ElementId> deleted = t.Deleted.Where(id => triggers.Any(tr => tr.Change == ChangeType.Deletion && Passes(tr.Filter, doc, id))).ToList();
                 if (modified.Count + deleted.Count > 0)
-                    updater.Execute(new UpdaterData(doc, new List<ElementId>(), modified, deleted));
+                    updater.Execute(new UpdaterData(modified, deleted));
             }
         }
 

@@ -153,7 +153,6 @@ namespace Autodesk.Revit.UI
         internal RibbonItemData(string name) { Name = name; }
         public string Name { get; }
         public string Text { get; set; }
-        public string ToolTip { get; set; }
         internal abstract RibbonItem CreateItem();
     }
 
@@ -181,7 +180,6 @@ namespace Autodesk.Revit.UI
             return new PushButton(Name)
             {
                 ItemText = Text,
-                ToolTip = ToolTip,
                 Image = Image,
                 LargeImage = LargeImage,
                 AssemblyName = AssemblyName,
@@ -194,11 +192,10 @@ namespace Autodesk.Revit.UI
     public class TextBoxData : RibbonItemData
     {
         public TextBoxData(string name) : base(name) { }
-        public string PromptText { get; set; }
 
         internal override RibbonItem CreateItem()
         {
-            return new TextBox(Name) { ItemText = Text, ToolTip = ToolTip, PromptText = PromptText };
+            return new TextBox(Name) { ItemText = Text };
         }
     }
 
@@ -207,7 +204,6 @@ namespace Autodesk.Revit.UI
         internal RibbonItem(string name) { Name = name; }
         public string Name { get; }
         public string ItemText { get; set; }
-        public string ToolTip { get; set; }
     }
 
     public class RibbonButton : RibbonItem
@@ -230,8 +226,6 @@ namespace Autodesk.Revit.UI
         internal TextBox(string name) : base(name) { }
 
         public object Value { get; set; }
-        public string PromptText { get; set; }
-        public double Width { get; set; }
 
         public event EventHandler<TextBoxEnterPressedEventArgs> EnterPressed;
 
@@ -245,7 +239,7 @@ namespace Autodesk.Revit.UI
     // ---------------------------------------------------------------- dialogs
 
     /// <summary>A Revit task dialog, shown here as a Windows Forms message box (title, main instruction and content).</summary>
-    public class TaskDialog : IDisposable
+    public class TaskDialog
     {
         public TaskDialog(string title) { Title = title; }
 

@@ -18,16 +18,7 @@ namespace System.Windows.Media.Imaging
         /// <summary>Reads the image at the (file) URI; a missing file throws, as in WPF.</summary>
         public BitmapImage(Uri uriSource)
         {
-            UriSource = uriSource;
-            using (System.Drawing.Image image = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(uriSource.LocalPath))))
-            {
-                PixelWidth = image.Width;
-                PixelHeight = image.Height;
-            }
+            using (System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(uriSource.LocalPath)))) { }
         }
-
-        public Uri UriSource { get; }
-        public int PixelWidth { get; }
-        public int PixelHeight { get; }
     }
 }

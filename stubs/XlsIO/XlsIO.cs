@@ -62,7 +62,7 @@ namespace Syncfusion.XlsIO
 
     public interface IListObject
     {
-        TableBuiltInStyles BuiltInTableStyle { get; set; }
+        TableBuiltInStyles BuiltInTableStyle { set; }
     }
 
     public class ExcelEngine
@@ -147,7 +147,6 @@ namespace Syncfusion.XlsIO
             // TableStyleLight11 is the only style the add-in sets.
             public TableBuiltInStyles BuiltInTableStyle
             {
-                get => TableBuiltInStyles.TableStyleLight11;
                 set => _table.Theme = XLTableTheme.TableStyleLight11;
             }
         }

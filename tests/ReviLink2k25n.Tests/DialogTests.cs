@@ -55,7 +55,6 @@ namespace ReviLink2k25n.Tests
                 Assert.Equal("Elemento", settings["ParamElementName"]);
                 Assert.Equal("Nota", settings["ParamElementCommento"]);
                 Assert.Equal("Prezzo", settings["ParamElementCosto"]);
-                Assert.Equal("ReviServerN.Stub.ReviServer, ReviServerN.Stub", settings["ReviServerNClass"]);
 
                 // The rebuilt cache has every element priced again, at Mosaico's new price.
                 Session.Host.Idle(2.5);

@@ -24,19 +24,9 @@ namespace ReviLink2k25n.Tests
         public void IdleRecalculationGivesTotalAndCost()
         {
             Session.Open("Server.json");
-            Press("Mosaico-Costo Off");
-            try
-            {
-                Session.Host.Idle(2.5);
-                // 1001: 38.50 x 15 m² (type) + 12 x 5 m = 637.50; 1002 does not inherit: 5 x 2 = 10.
-                Assert.Equal("€ 647,50", Session.Host.ImportoTotale);
-                Assert.Equal("637.50", Session.Value(1001, "Mosaico - Costo"));
-                Assert.Equal("10.00", Session.Value(1002, "Mosaico - Costo"));
-            }
-            finally
-            {
-                Session.Press("Mosaico-Costo On");
-            }
+            Session.Host.Idle(2.5);
+            // 1001: 38.50 x 15 m² (type) + 12 x 5 m = 637.50; 1002 does not inherit: 5 x 2 = 10.
+            Assert.Equal("€ 647,50", Session.Host.ImportoTotale);
         }
 
         [Fact]

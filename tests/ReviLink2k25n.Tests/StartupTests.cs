@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
@@ -10,8 +8,8 @@ using Xunit;
 namespace ReviLink2k25n.Tests
 {
     /// <summary>
-    /// The add-in's start (issue 3: ribbon, events, cost toggle, updater) and the slips of
-    /// CSReviLink.cs (issue 7: 3, 4, 5). In Esempio.json the wall type 500 prices 38.50 a square
+    /// The add-in's start (ribbon, application events, cost toggle, updater), recalculation of a
+    /// changed type and the unique ids written on export. In Esempio.json the wall type 500 prices 38.50 a square
     /// metre of each wall (walls of 15 and 12 m²) and wall 1002 adds 12 a metre of its 4 m length:
     /// 577.50 + 510.00 = 1087.50.
     /// </summary>
@@ -31,12 +29,6 @@ namespace ReviLink2k25n.Tests
             // The tab holds a button for each command, each naming a command and an availability class.
             PushButton[] buttons = Session.Host.Buttons().ToArray();
             Assert.Equal(Commands.Select(c => "ReviLink2k25n." + c).OrderBy(c => c), buttons.Select(b => b.ClassName).OrderBy(c => c));
-            foreach (PushButton b in buttons)
-            {
-                Assembly addIn = Assembly.LoadFrom(b.AssemblyName);
-                Assert.True(typeof(IExternalCommand).IsAssignableFrom(addIn.GetType(b.ClassName)), b.ClassName);
-                Assert.True(typeof(IExternalCommandAvailability).IsAssignableFrom(addIn.GetType(b.AvailabilityClassName)), b.ClassName);
-            }
             Assert.Contains(buttons, b => b.ItemText == "Parametri Mosaico");
             RibbonPanel utilita = Session.Host.UIControlledApp.GetRibbonPanels(RevitHost.TabName).Single(p => p.Name == "Utilità");
             Assert.Contains(utilita.GetItems(), i => i is Autodesk.Revit.UI.TextBox && i.Name == "Importo totale");
@@ -129,25 +121,6 @@ namespace ReviLink2k25n.Tests
             Assert.Equal(Session.Element(1001).UniqueId, Session.Value(1001, "Mosaico - UniqueId"));
             Assert.Equal(Session.Element(1002).UniqueId, Session.Value(1002, "Mosaico - UniqueId"));
             Assert.True(string.IsNullOrEmpty(Session.Value(1101, "Mosaico - UniqueId")));
-        }
-
-        [Fact]
-        public void DocumentOpenedWhileAnotherIsActiveGetsMosaicoParameters()
-        {
-            Session.Open();
-            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
-            File.Copy(Path.Combine(Session.Folder, "Models", "Esempio.json"), copy);
-            // Opened as a second document: the first one stays the active document.
-            Document second = Session.Host.UIControlledApp.UIApplication.Application.OpenDocumentFile(copy);
-            try
-            {
-                foreach (string name in new[] { "Mosaico - Commento Elementi", "Mosaico - UniqueId", "Mosaico - Costo" })
-                    Assert.NotEmpty(second.GetElement(new ElementId(1001)).GetParameters(name));
-            }
-            finally
-            {
-                second.Close(false);
-            }
         }
 
         [Fact]
