@@ -74,6 +74,8 @@ namespace ReviLink2k25n.Tests
             string copied = null;
             using (new Dialogs(f =>
             {
+                if (Dialogs.AllControls(f).OfType<ProgressBar>().First().Visible)
+                    return; // still filling the tree
                 TreeView tree = Dialogs.AllControls(f).OfType<TreeView>().First();
                 nodes = Nodes(tree.Nodes).Select(n => n.Text).ToList();
                 tree.SelectedNode = Nodes(tree.Nodes).FirstOrDefault(n => n.Text.StartsWith("Lunghezza : "));
