@@ -50,6 +50,9 @@ namespace ReviLink2k25n.Tests
         public void RuleGivesComputedValueAndFollowsParameterChange()
         {
             Session.Open();
+            // The idle first ends what the model before left queued: an id it has just updated
+            // takes no new change until an idle with nothing to update empties the queue.
+            Session.Host.Idle(2.5);
             Assert.Equal(TransactionStatus.Committed, Session.Host.SetParameter(1001, "Commenti", "Muro nord"));
             string lunghezza = Session.Value(1001, "Lunghezza");
 
