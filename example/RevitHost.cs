@@ -66,24 +66,32 @@ namespace ReviLink2k25n.Example
         public Result? Press(string caption, out string message)
         {
             message = "";
-            PushButton button = Buttons().First(b => b.ItemText == caption || b.ItemText.Replace("\n", " ") == caption);
-            UIApplication uiApp = UIControlledApp.UIApplication;
-            if (!string.IsNullOrEmpty(button.AvailabilityClassName))
-            {
-                IExternalCommandAvailability availability = (IExternalCommandAvailability)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.AvailabilityClassName);
-                if (!availability.IsCommandAvailable(uiApp, SelectedCategories()))
-                    return null;
-            }
+            if (!Available(caption))
+                return null;
+            PushButton button = Button(caption);
             IExternalCommand command = (IExternalCommand)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.ClassName);
             try
             {
-                return command.Execute(new ExternalCommandData(uiApp), ref message, new ElementSet());
+                return command.Execute(new ExternalCommandData(UIControlledApp.UIApplication), ref message, new ElementSet());
             }
             catch (Exception ex)
             {
                 message = ex.ToString();
                 return Result.Failed;
             }
+        }
+
+        /// <summary>
+        /// Whether the ribbon button with this caption is enabled: Revit asks its availability
+        /// class, with the categories of the selection.
+        /// </summary>
+        public bool Available(string caption)
+        {
+            PushButton button = Button(caption);
+            if (string.IsNullOrEmpty(button.AvailabilityClassName))
+                return true;
+            IExternalCommandAvailability availability = (IExternalCommandAvailability)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.AvailabilityClassName);
+            return availability.IsCommandAvailable(UIControlledApp.UIApplication, SelectedCategories());
         }
 
         /// <summary>The push buttons of the add-in's tab, panel by panel.</summary>
@@ -188,6 +196,11 @@ namespace ReviLink2k25n.Example
         public Result Shutdown()
         {
             return AddIn.OnShutdown(UIControlledApp);
+        }
+
+        private PushButton Button(string caption)
+        {
+            return Buttons().First(b => b.ItemText == caption || b.ItemText.Replace("\n", " ") == caption);
         }
 
         /// <summary>The categories of the selected elements, given to availability classes.</summary>

@@ -123,7 +123,7 @@ namespace ReviLink2k25n.Tests
                 grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells[5].Value.ToString().EndsWith("(ID: 1002)")).Selected = true;
                 Press(f, "OK");
             }))
-                Succeeds("Elementi collegati");
+                Session.Succeeds("Elementi collegati");
             // 1001 has data through its type, 1002 its own; the floor has none.
             Assert.Equal(new[] { "Muro in laterizio 30 cm (ID: 1001)", "Muro in laterizio 30 cm (ID: 1002)" }, istanze);
             Assert.Equal(new[] { "Muro in laterizio 30 cm (ID: 1001)", "Muro in laterizio 30 cm (ID: 1002)", "Solaio in laterocemento 25 cm (ID: 1101)" }, tutti);
@@ -169,7 +169,7 @@ namespace ReviLink2k25n.Tests
                     Press(f, "OK");
                 }
             }))
-                Succeeds("Elementi collegati");
+                Session.Succeeds("Elementi collegati");
             Assert.Equal("Eliminare tutti i dati di Mosaico associati alle ISTANZE delle righe selezionate nella tabella?", question);
             Assert.Equal("", Session.Value(1002, "Mosaico - Riferimenti Elementi"));
             Assert.Equal(tipo, Session.Value(500, "Mosaico - Riferimenti Tipi"));
@@ -253,14 +253,6 @@ namespace ReviLink2k25n.Tests
         }
 
         // ------------------------------------------------------------ helpers
-
-        /// <summary>Presses a ribbon button; the command succeeds, else its message is shown.</summary>
-        private static void Succeeds(string caption)
-        {
-            string message;
-            Result? result = Session.Press(caption, out message);
-            Assert.True(result == Result.Succeeded, caption + ": " + result + " " + message);
-        }
 
         /// <summary>Clicks the button of a dialog with this text.</summary>
         private static void Press(Form form, string text)

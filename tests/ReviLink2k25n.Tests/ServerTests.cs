@@ -38,7 +38,7 @@ namespace ReviLink2k25n.Tests
             using (StandInFile("Scelta.txt", elemento, tipo, "", "", "", "", "", "", "", ""))
             {
                 Session.Host.Select(new long[] { 1002 });
-                Press("Assegna");
+                Session.Succeeds("Assegna");
                 // The stand-in answers a second later; the watcher sees it and the next idle applies it.
                 Session.Host.Idle(3);
             }
@@ -53,7 +53,7 @@ namespace ReviLink2k25n.Tests
             string wall = Session.Element(1001).UniqueId;
             DateTime start = DateTime.UtcNow.AddSeconds(-1);
             Session.Host.Select(new long[] { 1001, 1002 });
-            Press("Assegna");
+            Session.Succeeds("Assegna");
             // The request the stand-in was handed, read before its reply overwrites it a second later.
             string[] request = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp")
                 .Where(f => File.GetLastWriteTimeUtc(f) >= start)
@@ -88,7 +88,7 @@ namespace ReviLink2k25n.Tests
             using (Licensed())
             using (StandInFile("Sostituzioni.txt", "0|1001|1=1|2001|3", "0|1003|2=1|2003|4"))
             {
-                Press("Genera computo");
+                Session.Succeeds("Genera computo");
             }
             Assert.StartsWith("[1!A!0!§1|2001|3|38\\d50|", Session.Value(500, "Mosaico - Riferimenti Tipi"));
             Assert.Equal("[1!A!0!§1|2003|4|5|2| | | | ", Session.Value(1002, "Mosaico - Riferimenti Elementi"));
@@ -101,7 +101,7 @@ namespace ReviLink2k25n.Tests
             using (Licensed())
             using (StandInFile("Sostituzioni.txt", "0|6a4e2c1b-0d3f-4e5a-9b8c-7d6e5f4a3b21=1|9f8e7d6c-5b4a-4321-8fed-cba987654321"))
             {
-                Press("Genera capitolato");
+                Session.Succeeds("Genera capitolato");
             }
             Assert.Contains("[1!C!0!§1|9f8e7d6c-5b4a-4321-8fed-cba987654321[", Session.Value(500, "Mosaico - Riferimenti Tipi"));
         }
@@ -113,7 +113,7 @@ namespace ReviLink2k25n.Tests
             string[] request;
             using (Licensed())
             {
-                Press("Genera sicurezza");
+                Session.Succeeds("Genera sicurezza");
                 request = File.ReadAllLines(Path.Combine(Documenti, "Sicurezza.txt"), Cp1252);
             }
             // Per element: ..., its safety, type UniqueId, type name, the type's safety when inherited.
@@ -133,21 +133,14 @@ namespace ReviLink2k25n.Tests
             string tipo = Session.Value(500, "Mosaico - Riferimenti Tipi");
             using (Licensed())
             {
-                Press("Esporta QS");
+                Session.Succeeds("Esporta QS");
                 // Mosaico's user edits the type's article in the QS file.
                 string qs = Path.Combine(Documenti, "QS.txt");
                 File.WriteAllText(qs, File.ReadAllText(qs, Cp1252).Replace("§0|1001|1|38\\d50|", "§0|1001|1|40|"), Cp1252);
-                Press("Importa QS");
+                Session.Succeeds("Importa QS");
             }
             Assert.Contains("§0|1001|1|38\\d50|", tipo);
             Assert.Equal(tipo.Replace("§0|1001|1|38\\d50|", "§0|1001|1|40|"), Session.Value(500, "Mosaico - Riferimenti Tipi"));
-        }
-
-        private static void Press(string caption)
-        {
-            string message;
-            Result? result = Session.Press(caption, out message);
-            Assert.True(result == Result.Succeeded, caption + ": " + result + " " + message);
         }
 
         /// <summary>The stand-in's documents (its output folder).</summary>

@@ -61,6 +61,14 @@ namespace ReviLink2k25n.Tests
             return Host.Press(caption, out message);
         }
 
+        /// <summary>Presses a ribbon button; the command succeeds, else its message is shown.</summary>
+        public static void Succeeds(string caption)
+        {
+            string message;
+            Result? result = Press(caption, out message);
+            Assert.True(result == Result.Succeeded, caption + ": " + result + " " + message);
+        }
+
         public static Element Element(long id)
         {
             return Host.Document.GetElement(new ElementId(id));

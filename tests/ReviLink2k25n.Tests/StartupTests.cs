@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ReviLink2k25n.Example;
@@ -83,19 +82,19 @@ namespace ReviLink2k25n.Tests
             {
                 Assert.Equal(Result.Succeeded, Session.Press("Assegna"));
                 // Mosaico answers a second later: meanwhile "Assegna" is greyed...
-                Assert.False(Available("Assegna"));
+                Assert.False(Session.Host.Available("Assegna"));
                 // ...and stays so when an element not sent changes...
                 Session.Host.SetParameter(1101, "Commenti", "solaio");
-                Assert.False(Available("Assegna"));
+                Assert.False(Session.Host.Available("Assegna"));
                 // ...but not once a sent one changes.
                 Session.Host.SetParameter(1001, "Commenti", "muro");
-                Assert.True(Available("Assegna"));
+                Assert.True(Session.Host.Available("Assegna"));
                 // The answer that arrives then is not written.
                 Session.Host.Idle(2);
                 Assert.True(string.IsNullOrEmpty(Session.Value(1001, "Mosaico - Riferimenti Elementi")));
                 // Assigned again, the new wait holds until its answer arrives, and that is written.
                 Assert.Equal(Result.Succeeded, Session.Press("Assegna"));
-                Assert.False(Available("Assegna"));
+                Assert.False(Session.Host.Available("Assegna"));
                 Session.Host.Idle(2);
             }
             Assert.Equal(elemento, Session.Value(1001, "Mosaico - Riferimenti Elementi"));
@@ -136,14 +135,6 @@ namespace ReviLink2k25n.Tests
         private static double Cost(long id)
         {
             return Session.Element(id).GetParameters("Mosaico - Costo").Single().AsDouble();
-        }
-
-        /// <summary>Whether the button is enabled, as Revit asks its availability class to grey it.</summary>
-        private static bool Available(string caption)
-        {
-            PushButton button = Session.Host.Buttons().First(b => b.ItemText.Replace("\n", " ") == caption);
-            IExternalCommandAvailability availability = (IExternalCommandAvailability)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.AvailabilityClassName);
-            return availability.IsCommandAvailable(Session.Host.UIControlledApp.UIApplication, new CategorySet());
         }
     }
 }
