@@ -185,10 +185,11 @@ namespace ReviLink2k25n
             if (dcs == null)
             {
                 dcs = new CSCache.CSDocCache();
-                // The empty cache is registered before loading, so the entry stays registered as
-                // an empty or partial cache when loading fails, even though null is returned.
+                // The empty cache is registered before loading; when loading fails it is removed
+                // again, so the next call loads it anew.
                 if (!SetCachedDoc(Doc, dcs) || !dcs.LoadCacheFromDoc(Doc, true))
                 {
+                    RemoveCacheDoc(Doc);
                     dcs = null;
                 }
             }
@@ -792,9 +793,8 @@ namespace ReviLink2k25n
                     bIsMainModel = true;
                 }
 
-                // This checks for parts in the active document, using the id of the element from
-                // doc.
-                bHasAssociatedParts=PartUtils.HasAssociatedParts(CSGlobals.ActiveDocument, Elem.Id);
+                // Parts are checked in the element's own document.
+                bHasAssociatedParts=PartUtils.HasAssociatedParts(Elem.Document, Elem.Id);
 
                 originalInfo = new CSElemOriginalInfo(Elem);
 
@@ -1429,7 +1429,12 @@ namespace ReviLink2k25n
                         foreach (Element Elem in Elems)
                         {
                             if (CSGlobals.IsClosing)
+                            {
+                                LoadMosaicoParameters();
+                                fm.Close();
+                                fm.Dispose();
                                 return false;
+                            }
 
                             nCount++;
                             // The dialog is refreshed at most every 300 elements and only when the

@@ -451,13 +451,13 @@ namespace ReviLink2k25n
               uint nReply = 0;
               try
               {
-                // An exception is reported only through Trace.Assert; nReply stays 0 and the
-                // command ends as Cancelled.
+                // An exception ends the command as Failed, with its message.
                 CSGlobals.RL._ReviServer.AssignDataToElems(_strFileName, ref nReply);
               }
               catch (Exception excp)
               {
                 Trace.Assert(false, excp.Message);
+                throw;
               }
 
               switch (nReply)
@@ -497,7 +497,8 @@ namespace ReviLink2k25n
     /// </summary>
     public static Result UpdateDocument(CSCache.CSDocCache docCache)
     {
-      Transaction transaction = new Transaction(CSGlobals.ActiveDocument, "CSCmdAssocia");
+      // Disposed at the end: a reading that throws leaves it rolled back, not open.
+      using Transaction transaction = new Transaction(CSGlobals.ActiveDocument, "CSCmdAssocia");
       transaction.Start();
 
       bool bRefreshCache = false;
@@ -523,7 +524,7 @@ namespace ReviLink2k25n
             string strTipArtCodProgPrz = sr.ReadLine();
 
             // A missing line makes ReadLine return null and Replace throw; the exception leaves
-            // this method without committing.
+            // this method without committing, and the transaction is rolled back.
             string strCodPredef = sr.ReadLine().Replace(delimitersReceived, delimitersMissed);               // Famiglie
             string strTipPrezzari = sr.ReadLine().Replace(delimitersReceived, delimitersMissed);
             string strTipPrezzariRif = sr.ReadLine().Replace(delimitersReceived, delimitersMissed);

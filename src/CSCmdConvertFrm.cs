@@ -25,6 +25,7 @@ namespace ReviLink2k25n
       // commits an empty transaction.
       Transaction transaction = new Transaction(CSGlobals.ActiveDocument, "CSCmdConvertFrm");
       transaction.Start();
+      ProgressDlg wndShow = null;
 
       try
       {
@@ -38,7 +39,7 @@ namespace ReviLink2k25n
           System.Windows.Forms.MessageBox.Show("Verranno processati tutti gli elementi del disegno e verranno aggiornate le formule associate a Mosaico.\r\n\r\nContinuare?", "Conferma", MessageBoxButtons.YesNo) ==
             DialogResult.Yes)
         {
-          ProgressDlg wndShow = new ProgressDlg();
+          wndShow = new ProgressDlg();
           wndShow.lblStatus.Text = "Aggiornamento formule elementi del disegno...";
           wndShow.progCtrl.Style = ProgressBarStyle.Marquee;
           wndShow.Show();
@@ -155,6 +156,8 @@ namespace ReviLink2k25n
       } // try...
       catch (Exception ex)
       {
+        // The progress window is closed on a failure as well.
+        wndShow?.Dispose();
         message = ex.Message;
         res = Result.Failed; // da ignorare
       }

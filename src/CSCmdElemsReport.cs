@@ -64,6 +64,8 @@ namespace ReviLink2k25n
         CSGlobals.ActiveDocument.AutoJoinElements();
         tr.Commit();
       }
+      if (dlg != null)
+        dlg.Dispose();
       return Result.Succeeded;
     }
 

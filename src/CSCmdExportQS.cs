@@ -179,8 +179,8 @@ namespace ReviLink2k25n
             //Effettuo export file QS solo se ci sono elementi da esportare
             if(bElemsExported == true)
             {
-              // If ExportQS throws, the code stays 0 and falls through to Cancelled. This also
-              // skips the regeneration.
+              // If ExportQS throws, the command ends as Failed with its message. This also skips
+              // the regeneration.
               uint lReturnCode = 0;
               try
               {
@@ -189,6 +189,7 @@ namespace ReviLink2k25n
               catch(Exception ex)
               {
                 Trace.Assert(false,ex.Message);
+                throw;
               }
 
               // Only 1 counts as success. 3 reports the licence message, and any other value is

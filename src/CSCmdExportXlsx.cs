@@ -27,9 +27,9 @@ namespace ReviLink2k25n
           ref string message,
           Autodesk.Revit.DB.ElementSet elements)
         {
-            // The dialog is created before the try so the catch path never touches it; on an
-            // exception it is left open and undisposed.
+            // The dialog is created before the try so the catch path can close it.
             ProgressDlg oProgressDlg = new ProgressDlg();
+            ExcelEngine excelEngine = null;
 
             try
             {
@@ -293,13 +293,17 @@ namespace ReviLink2k25n
 
                                         // EPCod
                                         sParametroName = CSGlobals.GetParametroMosaicoName(ParametriMosaicoBit.FamilyEPCod);
-                                        // No column is reserved here for the type EPCod value. It
-                                        // is written only if the instance EPCod column already
-                                        // exists, so a file with only type rows drops this value.
                                         if (CSGlobals.GetElemParameterAsString(oEleTypeRevit, sParametroName, ref sValue) == true)
                                         {
                                             // Set value
                                             xlsxRowData.EPCod = sValue;
+
+                                            // Aggiunge colonna se non presente nei campi Mosaico
+                                            sColumnName = CSGlobals.GetParametroMosaicoName(ParametriMosaicoBit.ElementEPCod);
+                                            if (oColumnsCollection.ContainsKey(sColumnName) == false)
+                                            {
+                                                oColumnsCollection.Add(sColumnName, XlsxColumnsName.GetColumnNameByIndex(iColumnNextIndexAvailable++));
+                                            }
                                         }
 
                                         // Prezzari
@@ -435,7 +439,7 @@ namespace ReviLink2k25n
 
 
                 // Xlsx
-                ExcelEngine excelEngine = new ExcelEngine();
+                excelEngine = new ExcelEngine();
                 IApplication application = excelEngine.Excel;
                 application.DefaultVersion = ExcelVersion.Xlsx;
 
@@ -683,11 +687,17 @@ namespace ReviLink2k25n
                     processStart.Start();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure, including a save or open error, ends the command as Failed with no
-                // message set.
+                // Any failure, including a save or open error, ends the command as Failed with its
+                // message.
+                oProgressDlg.Dispose();
+                message = ex.Message;
                 return Autodesk.Revit.UI.Result.Failed;
+            }
+            finally
+            {
+                excelEngine?.Dispose();
             }
 
             return Autodesk.Revit.UI.Result.Succeeded;

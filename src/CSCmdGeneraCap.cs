@@ -28,6 +28,7 @@ namespace ReviLink2k25n
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Result eRes = Result.Succeeded;
+            Transaction trans = null;
 
             try
             {
@@ -128,10 +129,10 @@ namespace ReviLink2k25n
                                 catch(Exception ex)
                                 {
                                     Trace.Assert(false, ex.Message);
+                                    // A server failure ends the command as Failed, with its message.
+                                    throw;
                                 }
 
-                                // A thrown server call leaves result at 0, which is handled like
-                                // any unlisted code.
                                 switch (result)
                                 {
                                     case (UInt32)CSGlobals.EReturn.eIsOffline:
@@ -145,7 +146,6 @@ namespace ReviLink2k25n
                                         //
                                         //rigeneriamo gl'elementi
                                         //
-                                        Transaction trans = null;
                                         trans = new Transaction(CSGlobals.ActiveDocument, "CSCmdGeneraCap");
                                         trans.Start();
 
@@ -268,6 +268,8 @@ namespace ReviLink2k25n
             {
                 message = ex.Message;
                 eRes = Result.Failed;
+                // A failure while applying the answer leaves nothing of it in the model.
+                if (trans != null && trans.HasStarted()) trans.RollBack();
             }
 
             //faccio questo solo se l'applicazione non è morta

@@ -360,11 +360,11 @@ namespace ReviLink2k25n
                                 catch (Exception ex)
                                 {
                                     Trace.Assert(false, ex.Message);
+                                    // A server failure ends the command as Failed, with its message.
+                                    throw;
                                 }
 
-                                // An exception from the server call leaves the result at 0. That
-                                // value falls to the default and cancels the command, unless 0
-                                // equals one of the named codes.
+                                // Codes not named below cancel the command.
                                 switch (result)
                                 {
                                     case (UInt32)CSGlobals.EReturn.eIsOffline:
@@ -566,6 +566,8 @@ namespace ReviLink2k25n
             {
                 message = ex.Message;
                 eRes = Result.Failed;
+                // A failure while applying the answer leaves nothing of it in the model.
+                if (trans != null && trans.HasStarted()) trans.RollBack();
             }
 
             return eRes;

@@ -122,10 +122,10 @@ namespace ReviLink2k25n
                                 catch(Exception ex)
                                 {
                                     Trace.Assert(false, ex.Message);
+                                    // A server failure ends the command as Failed, with its message.
+                                    throw;
                                 }
 
-                                // A thrown server call leaves result at 0, which is handled like
-                                // any unlisted code.
                                 switch (result)
                                 {
                                     case (UInt32)CSGlobals.EReturn.eIsOffline:

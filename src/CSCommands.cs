@@ -176,10 +176,10 @@ namespace ReviLink2k25n
                                 }
                                 catch (Exception ex) {
                                     Trace.Assert(false, ex.Message);
+                                    // A server failure ends the command as Failed, with its message.
+                                    throw;
                                 }
 
-                                // errCode stays 0 when the COM call throws, so a server failure
-                                // ends up as Cancelled, not Failed.
                                 switch (errCode) {
                                     case 1:
                                         retCode = Autodesk.Revit.UI.Result.Succeeded;
@@ -272,6 +272,8 @@ namespace ReviLink2k25n
                     }
                     catch (Exception ex) {
                         Trace.Assert(false, ex.Message);
+                        // A server failure ends the command as Failed, with its message.
+                        throw;
                     }
 
                     switch (errCode) {
@@ -299,6 +301,9 @@ namespace ReviLink2k25n
                         using (System.IO.StreamReader file = new System.IO.StreamReader(_strFileName, fileEncoding))
                         {
                             bool bAggiornato = false;
+                            // Kept for the whole file, so a UniqueId met again in a later record
+                            // is applied only once.
+                            Dictionary<string, bool> dictFoundElemID = new Dictionary<string, bool>();
                             while (!file.EndOfStream) {
 
                                 // legge tipo di elemento
@@ -323,11 +328,6 @@ namespace ReviLink2k25n
                                     string name = file.ReadLine();
                                     string strFamilyName = file.ReadLine();
                                     string infosE = file.ReadLine();
-
-                                    // The dictionary is recreated for every record, so the
-                                    // duplicate check never carries over from one record to the
-                                    // next.
-                                    Dictionary<string, bool> dictFoundElemID = new Dictionary<string, bool>();
 
                                     string elemID1 = elemID;
                                     string infosE1 = infosE;
@@ -415,8 +415,11 @@ namespace ReviLink2k25n
                 CSGlobals.ActiveDocument.AutoJoinElements();
             }
 
+            // A failed import is undone, so no part of it stays in the model.
             if (t!= null && t.HasStarted())
-                t.Commit();
+            {
+                if (retCode == Autodesk.Revit.UI.Result.Failed) t.RollBack(); else t.Commit();
+            }
 
             return retCode;
         }
@@ -466,16 +469,16 @@ namespace ReviLink2k25n
                 progressDlg.Close();
             }
 
+            // The code-page provider is registered whether or not a document is open; export and
+            // import both use code page 1252.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
             if (CSGlobals.ActiveDocument != null) {
                 CSDocCache docCache = CSGlobals.RL._Cache.GetOrCreateCachedDoc(CSGlobals.ActiveDocument);
                 // Parameters are added and formulas checked only when a document is open.
                 // Initialisation is still marked complete either way.
                 CSGlobals.RL.AddCustomParameters(CSGlobals.ActiveDocument, ParametriMosaicoBit.TutteLeUdm);
                 docCache.ValidateFormulasParameters();
-
-                // The code-page provider is registered only on this branch; export and import both
-                // use code page 1252.
-                System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             }
             // Once set, the flag is never reset, so this command stays unavailable for the rest of
             // the session.

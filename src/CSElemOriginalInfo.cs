@@ -70,8 +70,8 @@ namespace ReviLink2k25n
         }
 
         /// <summary>
-        /// Every non-part element adds one chain even without a type, and chains are objects in a
-        /// list, so two sources always give a count above one here.
+        /// Every non-part element adds its chain even without a type, unless an equal chain is
+        /// already there, so sources of the same categories give a count of one here.
         /// </summary>
         public bool HasUniqueCategoryChain()
         {
@@ -106,13 +106,12 @@ namespace ReviLink2k25n
         }
 
         /// <summary>
-        /// With no type collected the set is empty and First() throws; callers must ensure a type
-        /// was found.
+        /// With no type collected the result is empty.
         /// </summary>
         public string TypeIdsToString()
         {
             string result = "";
-            if (HasUniqueType())
+            if (_typeIds.Any() && HasUniqueType())
             {
                 result = _typeIds.First();
             }
@@ -202,13 +201,13 @@ namespace ReviLink2k25n
 
                         CSMosElmCatInfos catInfo = new CSMosElmCatInfos();
                         catInfo.LoadElmListaCategorie(elem);
-                        _catInfos.Add(catInfo);
+                        if (!_catInfos.Any(item => item.SameChain(catInfo))) _catInfos.Add(catInfo);
                     }
                     else
                     {
                         CSMosElmCatInfos catInfo = new CSMosElmCatInfos();
                         catInfo.LoadElmListaCategorie(elem);
-                        _catInfos.Add(catInfo);
+                        if (!_catInfos.Any(item => item.SameChain(catInfo))) _catInfos.Add(catInfo);
                     }
                 }
             }

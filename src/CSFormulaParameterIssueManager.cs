@@ -284,10 +284,10 @@ namespace ReviLink2k25n
             if (CurrentIssue == null) {
                 return;
             }
-            string frmParamFull = GetCurrentIssueDesc();
-            string replacedParamFull = elemParamInfo.Name;
-            // Plain text replace: every occurrence of the description in the formulas changes,
-            // including inside longer names that contain it.
+            // Names stand in the formulas between double quotes, so the quoted name is replaced:
+            // a longer name that contains it stays as it is.
+            string frmParamFull = "\"" + GetCurrentIssueDesc() + "\"";
+            string replacedParamFull = "\"" + elemParamInfo.Name + "\"";
             if (frmParamFull == replacedParamFull) return;
             CurrentIssue.ArtInfo.strFrmAlt = CurrentIssue.ArtInfo.strFrmAlt.Replace(frmParamFull, replacedParamFull);
             CurrentIssue.ArtInfo.strFrmLar = CurrentIssue.ArtInfo.strFrmLar.Replace(frmParamFull, replacedParamFull);

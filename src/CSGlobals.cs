@@ -1239,7 +1239,7 @@ namespace ReviLink2k25n
 				case "Autodesk.Revit.DB.ExportDWGSettings":
 					_tpElemento = TipoElemento.TEEXDWGS;
 					break;
-				case "/Autodesk.Revit.DB.ExtensibleStorage.DataStorage":
+				case "Autodesk.Revit.DB.ExtensibleStorage.DataStorage":
 					_tpElemento = TipoElemento.TEEXSDS;
 					break;
 				case "Autodesk.Revit.DB.FaceSplitter":

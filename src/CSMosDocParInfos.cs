@@ -130,9 +130,9 @@ namespace ReviLink2k25n
                     sw.WriteLine(pInfo.StrNome);
                     foreach (string strValore in pInfo.Valori)
                     {
-                        // Newlines are stripped because each value must fit on a single line of
-                        // the line-based format.
-                        string strValoreClean = strValore.Replace("\n", "");
+                        // Line breaks (carriage returns and line feeds) are stripped because each
+                        // value must fit on a single line of the line-based format.
+                        string strValoreClean = strValore.Replace("\r", "").Replace("\n", "");
 
                         sw.WriteLine("2");
                         sw.WriteLine(strValoreClean);

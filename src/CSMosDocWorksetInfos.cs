@@ -82,6 +82,7 @@ namespace ReviLink2k25n
                             if (!String.IsNullOrEmpty(workset.Name))
                             {
                                 _ListaWorkset.Add(workset.Name, NewWorkset);
+                                bRetVal = true;
                             }
                         }
 
@@ -92,7 +93,7 @@ namespace ReviLink2k25n
                 }
             }
 
-            // The result is false on every path, so callers cannot use it to tell success.
+            // True only when the workset was stored now.
             return bRetVal;
         }
 

@@ -334,7 +334,9 @@ namespace ReviLink2k25n
                                         string.IsNullOrEmpty(strLar) && string.IsNullOrEmpty(strAlt))
                                         strQta = strPars[i];
                                     break;
-                            case 8: strFQta = strPars[i]; break;
+                            case 8: if (strPars[i] != " ")
+                                        strFQta = strPars[i];
+                                    break;
                         }
                     }
                     // The item is added only when it has exactly nine fields. A '|' inside a

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ReviLink2k25n
@@ -35,6 +36,14 @@ namespace ReviLink2k25n
                     _strNome = ctg.Name
                 });
             }
+        }
+
+        /// <summary>
+        /// True when both chains hold the same categories in the same order.
+        /// </summary>
+        public bool SameChain(CSMosElmCatInfos other)
+        {
+            return _ListaCategorie.Select(item => item._Id).SequenceEqual(other._ListaCategorie.Select(item => item._Id));
         }
 
         public bool SerializeTo(StreamWriter sw)

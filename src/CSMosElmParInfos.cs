@@ -34,7 +34,8 @@ namespace ReviLink2k25n
                 LoadParametro(elm, item, parametriMosaico);
             }
 
-            return true;
+            // A project data that could not be read leaves a message: then false.
+            return String.IsNullOrEmpty(strFileName);
         }
 
         /// <summary>
@@ -63,9 +64,9 @@ namespace ReviLink2k25n
                 {
                     sw.WriteLine("1");
                     sw.WriteLine(pInfo.StrNome);
-                    // Newlines are removed so name and value stay one line each; a null value
-                    // would throw here.
-                    string strValoreClean = pInfo.StrValore.Replace("\n", "");
+                    // Line breaks (carriage returns and line feeds) are removed so name and value
+                    // stay one line each; a null value would throw here.
+                    string strValoreClean = pInfo.StrValore.Replace("\r", "").Replace("\n", "");
                     sw.WriteLine(strValoreClean);
                 }
                 sw.WriteLine("0");

@@ -622,6 +622,7 @@ namespace ReviLink2k25n
 
         public void AddCustomParameters(Document? doc, ParametriMosaicoBit parametriToAdd = ParametriMosaicoBit.TutteLeUdm)
         {
+            Autodesk.Revit.DB.Transaction? transaction = null;
             try
             {
                 if (doc == null)
@@ -643,7 +644,7 @@ namespace ReviLink2k25n
                 String strParamId = CSGlobals.GetParametroMosaicoName(ParametriMosaicoBit.UniqueId);
                 String strParamC = CSGlobals.GetParametroMosaicoName(ParametriMosaicoBit.Costo);
 
-                Autodesk.Revit.DB.Transaction? transaction = new Autodesk.Revit.DB.Transaction(doc);
+                transaction = new Autodesk.Revit.DB.Transaction(doc);
                 transaction.Start("AddCustomParameters");
 
                 if ((parametriToAdd & ParametriMosaicoBit.ElementCommento) == ParametriMosaicoBit.ElementCommento)
@@ -675,6 +676,8 @@ namespace ReviLink2k25n
             }
             catch (Exception ex)
             {
+                if (transaction != null && transaction.HasStarted())
+                    transaction.RollBack();
                 Trace.Assert(false, ex.Message);
             }
         }
@@ -875,7 +878,8 @@ namespace ReviLink2k25n
             // shared parameter file setting is restored right after. Only the definition is needed
             // to bind the parameter to the document.
             String tmpSharedParamFile = app.SharedParametersFilename;
-            String tempFile = Path.GetTempFileName() + ".txt";
+            String tempName = Path.GetTempFileName();
+            String tempFile = tempName + ".txt";
             using (File.Create(tempFile)) { }
             app.SharedParametersFilename = tempFile;
             ExternalDefinitionCreationOptions extOpt = new ExternalDefinitionCreationOptions(name, type);
@@ -884,6 +888,7 @@ namespace ReviLink2k25n
             Definition def = app.OpenSharedParameterFile().Groups.Create("Fentetor Corp Group").Definitions.Create(extOpt) as ExternalDefinition;
             app.SharedParametersFilename = tmpSharedParamFile;
             File.Delete(tempFile);
+            File.Delete(tempName);
 
             // A type binding is built first and is replaced by an instance binding when inst is
             // true.
@@ -949,6 +954,8 @@ namespace ReviLink2k25n
 
         public void InitFileWatcher(string path, string assigningDocumentTitle)
         {
+            // The watcher of an earlier assignment is released before the new one starts.
+            _fileSystemWatcher?.Dispose();
             _fileSystemWatcher = new FileSystemWatcher();
             // Only the file name of the given path is watched, and only inside the temp folder,
             // whatever folder the path names.
@@ -999,7 +1006,7 @@ namespace ReviLink2k25n
             // Runs only after the watched file has changed, and only for the document that started
             // the assignment. The pending flag is cleared after the update so it runs once per
             // change.
-            if (_updateDocumentPending && CSGlobals.ActiveDocument.Title == _assigningDocumentTitle)
+            if (_updateDocumentPending && CSGlobals.ActiveDocument?.Title == _assigningDocumentTitle)
             {
                 CSCmdAssocia.UpdateDocument(CSGlobals.RL._Cache.GetOrCreateCachedDoc(CSGlobals.ActiveDocument));
                 _updateDocumentPending = false;

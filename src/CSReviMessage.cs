@@ -106,11 +106,15 @@ namespace ReviLink2k25n
                 try
                 {
                     // GetProcessById throws ArgumentException when no process has that pid, which
-                    // is swallowed here because the server may already be gone.
+                    // is swallowed here because the server may already be gone. Only the server
+                    // whose path it announced is ended, not whatever process has that id.
                     Process p = Process.GetProcessById(reviServerPid);
-                    if(!p.HasExited) p.Kill();
+                    if(!p.HasExited && String.Equals(p.MainModule.FileName, _reviServerNFullPath, StringComparison.OrdinalIgnoreCase)) p.Kill();
                 }
                 catch (ArgumentException)
+                {
+                }
+                catch (System.ComponentModel.Win32Exception)
                 {
                 }
             }

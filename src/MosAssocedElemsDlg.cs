@@ -52,9 +52,9 @@ namespace ReviLink2k25n
             this.dataGridElementi.Columns[5].DisplayIndex = 5;
             this.dataGridElementi.Columns[6].DisplayIndex = 6;
             this.dataGridElementi.Columns[7].DisplayIndex = 7;
-            this.dataGridElementi.Columns[7].DisplayIndex = 8;
-            this.dataGridElementi.Columns[7].DisplayIndex = 9;
-            this.dataGridElementi.Columns[7].DisplayIndex = 10;
+            this.dataGridElementi.Columns[8].DisplayIndex = 8;
+            this.dataGridElementi.Columns[9].DisplayIndex = 9;
+            this.dataGridElementi.Columns[10].DisplayIndex = 10;
 
             // Setting the index raises SelectedIndexChanged, which loads the grid. At this point
             // every filter is still false, so the first load comes from the cache branch with
@@ -594,11 +594,11 @@ namespace ReviLink2k25n
             }
             if (_cachedDoc != null && DialogResult.Yes == MessageBox.Show(question, "Elimina dati", MessageBoxButtons.YesNo))
             {
+                // All clears happen in one transaction, so they are committed together by the
+                // single Commit after the loop, or rolled back together when one fails.
+                Transaction t = new Transaction(CSGlobals.ActiveDocument, "btnEliminaDatiSelezionati_Click");
                 try
                 {
-                    // All clears happen in one transaction, so they are committed together by the
-                    // single Commit after the loop.
-                    Transaction t = new Transaction(CSGlobals.ActiveDocument, "btnEliminaDatiSelezionati_Click");
                     t.Start();
                     // In instance view, the same UniqueId can appear in several selected rows. It
                     // is cleared only once per click.
@@ -670,7 +670,11 @@ namespace ReviLink2k25n
                     }
                     t.Commit();
                 }
-                catch (Exception ex) { MessageBox.Show(ex.ToString()); }
+                catch (Exception ex)
+                {
+                    if (t.HasStarted()) t.RollBack();
+                    MessageBox.Show(ex.ToString());
+                }
                 _ClearedRevitElements = true;
                 // The cache is dropped and rebuilt, so the reload shows the data as it is after
                 // the clear. It runs even if the transaction threw partway.

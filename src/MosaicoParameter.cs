@@ -98,14 +98,14 @@ namespace ReviLink2k25n
         {
             var rule = Rules.FirstOrDefault(item => item.Id == ruleId);
 
-            return rule.Name;
+            return rule?.Name;
         }
 
         public bool IsRuleValid(int ruleId)
         {
             var rule = Rules.FirstOrDefault(item => item.Id == ruleId);
 
-            return rule.IsValid;
+            return rule != null && rule.IsValid;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ReviLink2k25n
 
             string catId = elm.Category.Id.Value.ToString();
             ElementId elmTypeId = elm.GetTypeId();
-            ElementType eType = CSGlobals.ActiveDocument.GetElement(elmTypeId) as ElementType;
+            ElementType eType = elm.Document.GetElement(elmTypeId) as ElementType;
 
             if(!elm.Ext_IsVisibleByUser())
                 return false;
@@ -178,7 +178,7 @@ namespace ReviLink2k25n
 
                     // Some BuiltInCategory values cannot be looked up in every document. Those
                     // throw and are skipped.
-                    Category category = CSGlobals.ActiveDocument.Settings.Categories[cat];
+                    Category category = doc.Settings.Categories[cat];
                     if (category != null && category.CategoryType == CategoryType.Model && category.Parent == null)
                         cats.Add(cat);
                 }
@@ -189,7 +189,7 @@ namespace ReviLink2k25n
             }
 
             IEnumerable<string> ids_instances =
-                from item in new FilteredElementCollector(CSGlobals.ActiveDocument).WherePasses(new ElementIsElementTypeFilter(true)).WherePasses(new ElementMulticategoryFilter(cats)).Select(item => CSGlobals.ActiveDocument.GetElement(item.GetTypeId()))
+                from item in new FilteredElementCollector(doc).WherePasses(new ElementIsElementTypeFilter(true)).WherePasses(new ElementMulticategoryFilter(cats)).Select(item => doc.GetElement(item.GetTypeId()))
                 where 
                 (item != null) &&
                 (item is ElementType) &&

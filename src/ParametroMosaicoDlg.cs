@@ -917,7 +917,7 @@ namespace ReviLink2k25n
                                 IsTypeParameter = false,
                                 DefinitionName = mat + ParameterItem.ClassPropertyNameDelimiter + par.Definition.Name,
                                 BuiltInParam = -1,
-                                ClassPropertyName = "Materials",
+                                ClassPropertyName = "Material",
                             });
                         }
                     }
@@ -976,13 +976,13 @@ namespace ReviLink2k25n
                         equalPar = pars.FirstOrDefault(p =>
                         {
                             string defName = p.Definition.Name;
-                            // Material items were stored with the "Materiale" prefix and the
-                            // delimiter in front of their name. The same prefix has to be added
-                            // here, or no material parameter would ever match and all of them
-                            // would be dropped.
-                            if (item.ClassPropertyName == "Material")
+                            // Material and room items were stored with their prefix ("Materiale",
+                            // "Locale", "Da locale", "A locale") and the delimiter in front of
+                            // their name. The same prefix has to be added here, or none of them
+                            // would ever match and all of them would be dropped.
+                            if (item.ClassPropertyName.Any())
                             {
-                                string marker = "Materiale" + ParameterItem.ClassPropertyNameDelimiter;
+                                string marker = item.DefinitionName.Substring(0, item.DefinitionName.IndexOf(ParameterItem.ClassPropertyNameDelimiter) + 1);
                                 defName = marker + p.Definition.Name;
                             }
                             return defName == item.DefinitionName;
@@ -1168,6 +1168,11 @@ namespace ReviLink2k25n
                     {
                         child.Checked = true;
                     }
+                }
+                else
+                {
+                    // A checked category clears its families, as a check by hand does.
+                    CheckAllFamilies(node, false);
                 }
             }
             ShowRuleErrors(_currentRuleId);

@@ -29,11 +29,12 @@ namespace ReviLink2k25n
         public void AddArtInfo(int nOTipoDb, int nOIdArt, int nIdArt)
         {
             // The first mapping added for a key wins; later duplicates are ignored unless the
-            // stored new id is 0 or negative.
+            // stored new id is 0 or negative, and then the new mapping is put first, where the
+            // lookup finds it.
             if (GetNewIdArt(nOTipoDb, nOIdArt) <= 0)
             {
                 ReviLinkChangedArt acInfo = new ReviLinkChangedArt(nOTipoDb, nOIdArt, nIdArt);
-                _ListArts.Add(acInfo);
+                _ListArts.Insert(0, acInfo);
             }
         }
 

@@ -83,9 +83,9 @@ namespace ReviLink2k25n
 						writer.Close();
 						msData.Close();
 						dao = new DataObject();
-						// GetBuffer still works after the stream is closed, which is why Close can
+						// ToArray still works after the stream is closed, which is why Close can
 						// come before this call.
-						dao.SetData(df.Name, msData.GetBuffer());
+						dao.SetData(df.Name, msData.ToArray());
 						// The text form uses the current culture, so the decimal separator follows
 						// the user's regional settings.
 						dao.SetData(DataFormats.Text,true, dblVal.ToString());
@@ -109,7 +109,7 @@ namespace ReviLink2k25n
 						writer.Close();
 						msData.Close();
 						dao = new DataObject();
-						dao.SetData(df.Name, msData.GetBuffer());
+						dao.SetData(df.Name, msData.ToArray());
 						// Cast back to int so the text shows "42", not a culture-formatted double.
 						dao.SetData(DataFormats.Text,true, ((int)intVal).ToString());
 					}
@@ -132,7 +132,7 @@ namespace ReviLink2k25n
 						writer.Close();
 						msData.Close();
 						dao = new DataObject();
-						dao.SetData(df.Name, msData.GetBuffer());
+						dao.SetData(df.Name, msData.ToArray());
 						dao.SetData(DataFormats.Text,true, ((bool)prmInfo.objPValue==true) ? "Si" : "No");
 					}
 					else if (prmInfo.objPValue is System.String)
@@ -302,6 +302,7 @@ namespace ReviLink2k25n
 							}
 							else if (RevitPrm.Definition.GetDataType()==SpecTypeId.Int.Integer)
 							{
+								strParamValue = dblRawVal.ToString();
 								rpi = new RevitPropInfo(strParamName, (double)dblRawVal);
 							}
 						}
@@ -424,7 +425,8 @@ namespace ReviLink2k25n
 							}
 							else
 							{
-								rpi = new RevitPropInfo(strParamName, RevitPrm.AsValueString());
+								strParamValue = RevitPrm.AsValueString();
+								rpi = new RevitPropInfo(strParamName, strParamValue);
 							}
 						}
 					}
@@ -647,14 +649,14 @@ namespace ReviLink2k25n
 					//proprietà elemento FamilyInstance e tipo FamilySymbol
 					FamilySymbol fySymbol = ((FamilyInstance)Elem).Symbol;
 					Family fyFamily = (fySymbol!=null) ? fySymbol.Family : null;
-					AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , fyFamily.Name??"",(fyFamily!=null)? fyFamily.Parameters.ForwardIterator() : null,fySymbol.Name??"",(fySymbol!=null)? fySymbol.Parameters.ForwardIterator() : null);
+					AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , fyFamily?.Name??"",(fyFamily!=null)? fyFamily.Parameters.ForwardIterator() : null,fySymbol?.Name??"",(fySymbol!=null)? fySymbol.Parameters.ForwardIterator() : null);
 					break;
 				case CSGlobals.TipoElemento.TEIFIM://MullionType
 					if (idCategory!=null && idCategory!=ElementId.InvalidElementId)
 					{
 						MullionType mType = ((MullionType)CSGlobals.ActiveDocument.GetElement(idCategory));
 						Family eFamily = (mType!=null) ? mType.Family : null;
-						AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , eFamily.Name??"",(eFamily!=null)? eFamily.Parameters.ForwardIterator() : null,mType.Name??"",(mType!=null)? mType.Parameters.ForwardIterator() : null);
+						AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , eFamily?.Name??"",(eFamily!=null)? eFamily.Parameters.ForwardIterator() : null,mType?.Name??"",(mType!=null)? mType.Parameters.ForwardIterator() : null);
 					}
 					break;
 				default://proprietà elemento TIPO generico

@@ -65,18 +65,28 @@ namespace Syncfusion.XlsIO
         TableBuiltInStyles BuiltInTableStyle { set; }
     }
 
-    public class ExcelEngine
+    public class ExcelEngine : System.IDisposable
     {
-        public IApplication Excel { get; } = new Application();
+        readonly Application _excel = new Application();
+        public IApplication Excel => _excel;
+
+        /// <summary>Releases the workbooks created through it.</summary>
+        public void Dispose()
+        {
+            _excel.Created.ForEach(wb => wb.Dispose());
+            _excel.Created.Clear();
+        }
 
         class Application : IApplication, IWorkbooks
         {
+            public readonly System.Collections.Generic.List<XLWorkbook> Created = new System.Collections.Generic.List<XLWorkbook>();
             public ExcelVersion DefaultVersion { get; set; }
             public IWorkbooks Workbooks => this;
 
             public IWorkbook Create(int numberOfSheets)
             {
                 XLWorkbook wb = new XLWorkbook();
+                Created.Add(wb);
                 for (int i = 1; i <= numberOfSheets; i++)
                     wb.AddWorksheet("Sheet" + i);
                 return new Workbook(wb);
