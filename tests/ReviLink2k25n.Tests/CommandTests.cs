@@ -23,37 +23,54 @@ namespace ReviLink2k25n.Tests
         public void EsportaXlsxWritesARowPerElementAndTypeWithOnlyMosaicoColumnsEditable()
         {
             Session.Open("Xlsx.json");
+            using (XLWorkbook workbook = ExportXlsx())
+            {
+                IXLWorksheet sheet = workbook.Worksheet(1);
+                // The type row (empty Tipo) sorts first; 1003 has no IFC GUID and gets no row.
+                Assert.Equal(new[]
+                {
+                    "IfcGUID|Categoria|Famiglia|Tipo|Nome|ID|Mosaico - EP Codice|Mosaico - Prezzari Elementi",
+                    "0TipoMuro30000000000000||Muro di base||Muro 30 cm|500|B.02|Prezzario 2024",
+                    "1MuroUno00000000000000|Muri|Muro di base|Muro 30 cm|Muro 30 cm|1001|A.01|",
+                    "1MuroDue00000000000000|Muri|Muro di base|Muro 30 cm|Muro 30 cm|1002||",
+                }, Enumerable.Range(1, sheet.LastRowUsed().RowNumber()).Select(r =>
+                    string.Join("|", Enumerable.Range(1, 8).Select(c => sheet.Cell(r, c).GetString()))));
+                Assert.Equal(8, sheet.LastColumnUsed().ColumnNumber());
+                Assert.Equal(XLTableTheme.TableStyleLight11, sheet.Table("Table1").Theme);
+                Assert.True(sheet.Protection.IsProtected);
+                Assert.False(sheet.Cell("G2").Style.Protection.Locked);
+                Assert.False(sheet.Cell("H4").Style.Protection.Locked);
+                Assert.True(sheet.Cell("F2").Style.Protection.Locked);
+            }
+
+            // Only the type carries an EP code now: it still gets its column.
+            Session.Host.SetParameter(1001, "Mosaico - EP Codice", null);
+            using (XLWorkbook workbook = ExportXlsx())
+            {
+                Assert.Equal("Mosaico - EP Codice", workbook.Worksheet(1).Cell("G1").GetString());
+                Assert.Equal("B.02", workbook.Worksheet(1).Cell("G2").GetString());
+            }
+        }
+
+        /// <summary>Presses Esporta Xlsx, saves as the user does and reads back the file written.</summary>
+        private static XLWorkbook ExportXlsx()
+        {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            string message;
+            Result? result;
             using (new Dialogs(f =>
             {
                 // The save dialog: the user types the file name and saves.
                 Dialogs.AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
                 Press(f, "Save");
             }))
-                // Then it opens the file with the program for .xlsx files; this machine has none,
-                // so the command ends Failed after the file is written.
-                Session.Press("Esporta Xlsx");
+                result = Session.Press("Esporta Xlsx", out message);
+            // Then it opens the file with the program for .xlsx files; this machine has none, so
+            // the command ends Failed after the file is written, and says why.
+            Assert.True(result == Result.Succeeded || !string.IsNullOrEmpty(message), "Esporta Xlsx: " + result + " without a message");
             try
             {
-                using (XLWorkbook workbook = new XLWorkbook(file))
-                {
-                    IXLWorksheet sheet = workbook.Worksheet(1);
-                    // The type row (empty Tipo) sorts first; 1003 has no IFC GUID and gets no row.
-                    Assert.Equal(new[]
-                    {
-                        "IfcGUID|Categoria|Famiglia|Tipo|Nome|ID|Mosaico - EP Codice|Mosaico - Prezzari Elementi",
-                        "0TipoMuro30000000000000||Muro di base||Muro 30 cm|500||Prezzario 2024",
-                        "1MuroUno00000000000000|Muri|Muro di base|Muro 30 cm|Muro 30 cm|1001|A.01|",
-                        "1MuroDue00000000000000|Muri|Muro di base|Muro 30 cm|Muro 30 cm|1002||",
-                    }, Enumerable.Range(1, sheet.LastRowUsed().RowNumber()).Select(r =>
-                        string.Join("|", Enumerable.Range(1, 8).Select(c => sheet.Cell(r, c).GetString()))));
-                    Assert.Equal(8, sheet.LastColumnUsed().ColumnNumber());
-                    Assert.Equal(XLTableTheme.TableStyleLight11, sheet.Table("Table1").Theme);
-                    Assert.True(sheet.Protection.IsProtected);
-                    Assert.False(sheet.Cell("G2").Style.Protection.Locked);
-                    Assert.False(sheet.Cell("H4").Style.Protection.Locked);
-                    Assert.True(sheet.Cell("F2").Style.Protection.Locked);
-                }
+                return new XLWorkbook(new MemoryStream(File.ReadAllBytes(file)));
             }
             finally
             {
@@ -89,6 +106,9 @@ namespace ReviLink2k25n.Tests
             // The wall is 16.4 ft long, shown and copied in the model's length unit, the metre.
             Assert.Contains("Lunghezza : 5", nodes);
             Assert.Equal("5", copied);
+            // An integer parameter, and one of another kind shown as Revit shows it (its level).
+            Assert.Contains("Numero strati : 2", nodes);
+            Assert.Contains("Vincolo di base : Piano terra", nodes);
         }
 
         private const string Riepilogo = "Elementi del disegno collegati a Mosaico";
@@ -250,6 +270,25 @@ namespace ReviLink2k25n.Tests
 
             XDBroadcast.SendToChannel("resetHideIsolate", "");
             Assert.Empty(WaitFor(() => view.TemporaryIsolatedCategoryIds.ToArray(), a => a.Length == 0));
+        }
+
+        [Fact]
+        public void ShutdownEndsNoProcessButTheAnnouncedServer()
+        {
+            Session.Open();
+            // A process that is not Mosaico's server is announced as the server's.
+            Process other = Process.Start("sleep", "30");
+            try
+            {
+                XDBroadcast.SendToChannel("setReviServerProccessId", other.Id.ToString());
+                Session.Host.Idle(1);
+                new CSReviMessage().OnReviLinkShutdown();
+                Assert.False(other.WaitForExit(500));
+            }
+            finally
+            {
+                if (!other.HasExited) other.Kill();
+            }
         }
 
         // ------------------------------------------------------------ helpers

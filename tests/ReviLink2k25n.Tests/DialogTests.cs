@@ -69,7 +69,8 @@ namespace ReviLink2k25n.Tests
 
         /// <summary>
         /// Opens MissingParameter.json, whose wall's article takes its height and length from
-        /// "Dimensioni-Larghezza" and its width from "Dimensioni-Altezza", which the wall lacks, and
+        /// "Dimensioni-Larghezza" and its width from "Dimensioni-Altezza", which the wall lacks
+        /// (its unit price from "Dimensioni-Altezza libera", which it has), and
         /// answers the issues dialog as the user would: for each parameter asked about, the list
         /// entry given for it. Returns the parameters asked about, in order; an error raised by an
         /// answer fails the test.
@@ -116,7 +117,8 @@ namespace ReviLink2k25n.Tests
 
             // Larghezza once: its second use takes the first answer by itself.
             Assert.Equal(new[] { "Dimensioni-Larghezza", "Dimensioni-Altezza" }, asked);
-            Assert.Equal("[1!A!0!§0|1|1|10|\"Dimensioni-Lunghezza\"|\"Dimensioni-Area\"|\"Dimensioni-Lunghezza\"| | ",
+            // The longer name that holds "Dimensioni-Altezza" stays as it is.
+            Assert.Equal("[1!A!0!§0|1|1|\"Dimensioni-Altezza libera\"|\"Dimensioni-Lunghezza\"|\"Dimensioni-Area\"|\"Dimensioni-Lunghezza\"| | ",
                 Session.Value(1001, "Mosaico - Riferimenti Elementi"));
         }
 
@@ -135,7 +137,7 @@ namespace ReviLink2k25n.Tests
             // the write checks the element's formulas again).
             Assert.InRange(asked.Count, 2, 3);
             Assert.Equal(new[] { "Dimensioni-Larghezza", "Dimensioni-Altezza" }, asked.Distinct());
-            Assert.Equal("[1!A!0!§0|1|1|10|\"Dimensioni-Lunghezza\"|\"Dimensioni-Altezza\"|\"Dimensioni-Lunghezza\"| | ",
+            Assert.Equal("[1!A!0!§0|1|1|\"Dimensioni-Altezza libera\"|\"Dimensioni-Lunghezza\"|\"Dimensioni-Altezza\"|\"Dimensioni-Lunghezza\"| | ",
                 Session.Value(1001, "Mosaico - Riferimenti Elementi"));
         }
     }

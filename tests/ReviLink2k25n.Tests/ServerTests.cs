@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Autodesk.Revit.UI;
 using ReviServerN.Stub;
 using Xunit;
@@ -47,13 +48,20 @@ namespace ReviLink2k25n.Tests
         }
 
         [Fact]
-        public void AssignRequestHoldsAllLayersOfWallType()
+        public void AssignRequestHoldsAllLayersOfWallTypeAndPartsOfOneType()
         {
             Session.Open("Server.json");
             string wall = Session.Element(1001).UniqueId;
             DateTime start = DateTime.UtcNow.AddSeconds(-1);
-            Session.Host.Select(new long[] { 1001, 1002 });
-            Session.Succeeds("Assegna");
+            // With the walls, part 1201 made of both: its sources are of one type and category.
+            Session.Host.Select(new long[] { 1001, 1002, 1201 });
+            List<string> seen;
+            using (Dialogs warnings = new Dialogs(f => f.Close()))
+            {
+                Session.Succeeds("Assegna");
+                seen = warnings.Seen;
+            }
+            Assert.Empty(seen);
             // The request the stand-in was handed, read before its reply overwrites it a second later.
             string[] request = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp")
                 .Where(f => File.GetLastWriteTimeUtc(f) >= start)
@@ -64,6 +72,7 @@ namespace ReviLink2k25n.Tests
             Session.Host.Idle(2);
             // One layer record per layer of type 500, each ending with the type's class name.
             Assert.Equal(2, request.Count(l => l == "WallType"));
+            Assert.Contains(Session.Element(1201).UniqueId, request);
         }
 
         [Fact]
@@ -134,9 +143,11 @@ namespace ReviLink2k25n.Tests
             using (Licensed())
             {
                 Session.Succeeds("Esporta QS");
-                // Mosaico's user edits the type's article in the QS file.
+                // Mosaico's user edits the type's article in the QS file: where the type first
+                // stands, and otherwise where it stands again; its first record is the one applied.
                 string qs = Path.Combine(Documenti, "QS.txt");
-                File.WriteAllText(qs, File.ReadAllText(qs, Cp1252).Replace("§0|1001|1|38\\d50|", "§0|1001|1|40|"), Cp1252);
+                string edited = new Regex(Regex.Escape("§0|1001|1|38\\d50|")).Replace(File.ReadAllText(qs, Cp1252), "§0|1001|1|40|", 1);
+                File.WriteAllText(qs, edited.Replace("§0|1001|1|38\\d50|", "§0|1001|1|41|"), Cp1252);
                 Session.Succeeds("Importa QS");
             }
             Assert.Contains("§0|1001|1|38\\d50|", tipo);
@@ -144,13 +155,13 @@ namespace ReviLink2k25n.Tests
         }
 
         /// <summary>The stand-in's documents (its output folder).</summary>
-        private static string Documenti { get { return Path.Combine(Session.Folder, "Documenti"); } }
+        internal static string Documenti { get { return Path.Combine(Session.Folder, "Documenti"); } }
 
         /// <summary>
         /// Licenses the stand-in until disposed (only a test's own call may), then removes the documents
         /// it wrote meanwhile.
         /// </summary>
-        private static IDisposable Licensed()
+        internal static IDisposable Licensed()
         {
             ReviServer.Licensed = true;
             return new Undo(() =>
