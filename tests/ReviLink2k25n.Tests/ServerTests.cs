@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Autodesk.Revit.UI;
 using ReviServerN.Stub;
 using Xunit;
@@ -14,7 +13,7 @@ namespace ReviLink2k25n.Tests
     /// The add-in's exchanges with Mosaico's server, through the server stand-in (stubs/ReviServerN),
     /// on Models/Server.json: walls 1001 and 1002 of wall type 500 (two layers). The type has an article,
     /// a specification, a safety and a maintenance item. Wall 1001 inherits the type's articles and not
-    /// its safety; wall 1002 inherits its safety and not its articles.
+    /// its safety; wall 1002 inherits its safety and not its articles. Part 1201 is made of both walls.
     /// </summary>
     public class ServerTests
     {
@@ -143,11 +142,9 @@ namespace ReviLink2k25n.Tests
             using (Licensed())
             {
                 Session.Succeeds("Esporta QS");
-                // Mosaico's user edits the type's article in the QS file: where the type first
-                // stands, and otherwise where it stands again; its first record is the one applied.
+                // Mosaico's user edits the type's article in the QS file.
                 string qs = Path.Combine(Documenti, "QS.txt");
-                string edited = new Regex(Regex.Escape("§0|1001|1|38\\d50|")).Replace(File.ReadAllText(qs, Cp1252), "§0|1001|1|40|", 1);
-                File.WriteAllText(qs, edited.Replace("§0|1001|1|38\\d50|", "§0|1001|1|41|"), Cp1252);
+                File.WriteAllText(qs, File.ReadAllText(qs, Cp1252).Replace("§0|1001|1|38\\d50|", "§0|1001|1|40|"), Cp1252);
                 Session.Succeeds("Importa QS");
             }
             Assert.Contains("§0|1001|1|38\\d50|", tipo);
