@@ -58,7 +58,6 @@ namespace ReviLink2k25n
                         CSMosDocFaseInfos dfi = new CSMosDocFaseInfos();
                         dfi.LoadListaFasi(CSGlobals.ActiveDocument);
 
-                        UnicodeEncoding encoding = new UnicodeEncodingWithoutPreamble();
                         Encoding fileEncoding = Encoding.GetEncoding(1252);
 
                         using (System.IO.StreamWriter file = new System.IO.StreamWriter(_strFileName, false, fileEncoding))
@@ -101,7 +100,7 @@ namespace ReviLink2k25n
                                                 elem.Value._originalInfo.SerializeCategoriesTo(file);
                                             // Each branch writes exactly one line, even when
                                             // empty, so the record length never changes.
-                                            if (!((ElementId)e.LevelId).Equals((ElementId)ElementId.InvalidElementId))  { // valore sempre esistente
+                                            if (!e.LevelId.Equals(ElementId.InvalidElementId))  { // valore sempre esistente
                                                 Element eLivello = e.Document.GetElement(e.LevelId);
                                                 if (eLivello !=null && !string.IsNullOrEmpty(eLivello.UniqueId)) file.WriteLine(eLivello.UniqueId);
                                                 else file.WriteLine("");
@@ -181,12 +180,12 @@ namespace ReviLink2k25n
                                 }
 
                                 switch (errCode) {
-                                    case 1:
+                                    case (UInt32)CSGlobals.EReturn.eGeneraOk:
                                         retCode = Autodesk.Revit.UI.Result.Succeeded;
                                         break;
-                                    // Code 3 means the licence is missing; every code except 1 and
-                                    // 3 is treated as a user cancel.
-                                    case 3: // no seriale enabling and/or hardware protection
+                                    // eIsNotConnected means the licence is missing; every code except
+                                    // these two is treated as a user cancel.
+                                    case (UInt32)CSGlobals.EReturn.eIsNotConnected: // no seriale enabling and/or hardware protection
                                         message = "Questa operazione richiede seriale d'abilitazione e protezione hardware";
                                         retCode = Autodesk.Revit.UI.Result.Failed;
                                         break;
@@ -267,7 +266,7 @@ namespace ReviLink2k25n
 
                     try {
                         // The server writes the import data to _strFileName. Any return code other
-                        // than 1 skips reading the file.
+                        // than eGeneraOk skips reading the file.
                         CSGlobals.RL._ReviServer.ImportQS(_strFileName, ref errCode);
                     }
                     catch (Exception ex) {
@@ -277,9 +276,9 @@ namespace ReviLink2k25n
                     }
 
                     switch (errCode) {
-                        case 1:
+                        case (UInt32)CSGlobals.EReturn.eGeneraOk:
                             break;
-                        case 3: // no seriale enabling and/or hardware protection
+                        case (UInt32)CSGlobals.EReturn.eIsNotConnected: // no seriale enabling and/or hardware protection
                             message = "Questa operazione richiede seriale d'abilitazione e protezione hardware";
 
                             retCode = Autodesk.Revit.UI.Result.Failed;
@@ -329,16 +328,13 @@ namespace ReviLink2k25n
                                     string strFamilyName = file.ReadLine();
                                     string infosE = file.ReadLine();
 
-                                    string elemID1 = elemID;
-                                    string infosE1 = infosE;
-
-                                    if (!string.IsNullOrEmpty(elemID1) && !dictFoundElemID.ContainsKey(elemID1)) { // controllo di argomenti
+                                    if (!string.IsNullOrEmpty(elemID) && !dictFoundElemID.ContainsKey(elemID)) { // controllo di argomenti
                                         Element? e = null;
 
                                         // verifica se elemento già in memoria
 
                                         try {
-                                             e = CSGlobals.ActiveDocument.GetElement(elemID1);
+                                             e = CSGlobals.ActiveDocument.GetElement(elemID);
                                         }
                                         catch (Exception ex) {
                                             Debug.Assert(false, ex.Message);
@@ -362,21 +358,21 @@ namespace ReviLink2k25n
                                             // Lets the UI process messages before a possibly long
                                             // loop over the whole document.
                                             System.Windows.Forms.Application.DoEvents();
-                                            foreach (Element e1 in docElements)
+                                            foreach (Element docElem in docElements)
                                             {
-                                                if (e1==null || !CSGlobals.IsElementoAssociable(e1)) continue;
+                                                if (docElem==null || !CSGlobals.IsElementoAssociable(docElem)) continue;
 
                                                 // verifica delle condizioni obbligatorie
-                                                if (e1.Name != name || CSGlobals.GetTipoElemento(e1) != tipoElemento || strFamilyName != CSGlobals.GetFamilyName(e1)) continue;
+                                                if (docElem.Name != name || CSGlobals.GetTipoElemento(docElem) != tipoElemento || strFamilyName != CSGlobals.GetFamilyName(docElem)) continue;
 
-                                                e = e1;
+                                                e = docElem;
                                                 break;
                                             }
                                         }
 
                                         if (e != null && CSGlobals.GetMosaicoParameters(e, out var param, false)) {
                                             string strVal = param.AsString();
-                                            string strNewVal = infosE1;
+                                            string strNewVal = infosE;
                                             // A null or empty current value counts as "", so a
                                             // parameter is written only when it really changes.
                                             // This also keeps bAggiornato false when nothing
@@ -387,7 +383,7 @@ namespace ReviLink2k25n
                                             }
                                         }
 
-                                        dictFoundElemID.Add (elemID1, true);
+                                        dictFoundElemID.Add (elemID, true);
                                     }
                                 }
                             }
@@ -402,9 +398,9 @@ namespace ReviLink2k25n
                     }
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                message = ex1.Message;
+                message = ex.Message;
                 retCode = Autodesk.Revit.UI.Result.Failed;
             }
 

@@ -94,8 +94,7 @@ namespace ReviLink2k25n
 		/// </summary>
 		public static string GetParametriMosaicoTypeName(string parElementName)
 		{
-			string _result = string.Format("{0} (T)", parElementName);
-			return _result;
+			return string.Format("{0} (T)", parElementName);
 		}
 		/// <summary>
 		/// Renames quoted parameter references in a formula from the dictionary keys to their
@@ -478,7 +477,6 @@ namespace ReviLink2k25n
 			MosParam = null;
 			if (Elm != null)
 			{
-				TipoElemento _tipoElemento = GetTipoElemento(Elm);
 				if (IsElementoAssociable(Elm))
 				{
 					retCalcolo = CSCache.CSElemCache.GetMosaicoParameter(Elm.GetOrderedParameters(), out MosParam, IsElement);

@@ -24,7 +24,7 @@ namespace ReviLink2k25n
                 if (material != null)
                 {
                     _Id = material.Id.ToString();
-                    _UniqueId = material.UniqueId.ToString();
+                    _UniqueId = material.UniqueId;
                     _strNome = material.Name;
 
                     // The TAG value is read only when the material defines that parameter; without
@@ -85,7 +85,7 @@ namespace ReviLink2k25n
                     {
                         CSMosMaterialInfo NewMaterial = new CSMosMaterialInfo(material);
                         NewMaterial._Id = material.Id.ToString();
-                        NewMaterial._UniqueId = material.UniqueId.ToString();
+                        NewMaterial._UniqueId = material.UniqueId;
                         NewMaterial._strNome = material.Name;
 
                         string strParName = CSGlobals.GetParametroMosaicoName(ParametriMosaicoBit.TAG);
@@ -165,8 +165,8 @@ namespace ReviLink2k25n
                     if (!String.IsNullOrEmpty(matInfo._UniqueId))
                     {
                         sw.WriteLine("1");
-                        sw.WriteLine(matInfo._Id.ToString());
-                        sw.WriteLine(matInfo._UniqueId.ToString());
+                        sw.WriteLine(matInfo._Id);
+                        sw.WriteLine(matInfo._UniqueId);
                         sw.WriteLine(matInfo._strNome);
                         // A material without the TAG parameter writes an empty line here, keeping
                         // five lines per record.
@@ -185,7 +185,7 @@ namespace ReviLink2k25n
         /// </summary>
         public string MaterialIdsToString()
         {
-            var elementIds = _ListaMaterial.Select(item => item.Value._Id.ToString());
+            var elementIds = _ListaMaterial.Select(item => item.Value._Id);
             return string.Join(";", elementIds);
         }
     }

@@ -38,8 +38,8 @@ namespace ReviLink2k25n
             // plugin's parameter list.
             LoadParametriProgetto(doc);
 
-            string strFileName = "";
-            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
+            string strMsg = "";
+            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strMsg);
                         
             foreach (MosaicoParameter item in pro.CreateMosaicoParameters().Parameters)
             {
@@ -71,7 +71,6 @@ namespace ReviLink2k25n
 
                         while (iterator.MoveNext())
                         {
-                            ElementBinding elementBinding = iterator.Current as ElementBinding;
                             Definition def = iterator.Key;
                             if (def != null)
                             {

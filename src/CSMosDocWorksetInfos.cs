@@ -113,8 +113,8 @@ namespace ReviLink2k25n
                     {
                         // Record: "1", id, UniqueId, name; a single "0" ends the list.
                         sw.WriteLine("1");
-                        sw.WriteLine(wsInfo._Id.ToString());
-                        sw.WriteLine(wsInfo._UniqueId.ToString());
+                        sw.WriteLine(wsInfo._Id);
+                        sw.WriteLine(wsInfo._UniqueId);
                         sw.WriteLine(wsInfo._strNome);
                     }
                 }

@@ -47,7 +47,7 @@ namespace ReviLink2k25n
             public CSMosArtInfo(byte nTDb, int nIdA, int nIdTip,
                                 string strPU, string strLun, string strLar, string strAlt, string strQta, string strFQta)
             {
-                nTipoDb = (byte)nTDb;
+                nTipoDb = nTDb;
                 nIdArticolo = nIdA;
                 nIdTipologia = nIdTip;
                 strFrmPU = strPU;
@@ -89,7 +89,7 @@ namespace ReviLink2k25n
 
             public CSMosSicInfo(byte nTDb, string strGuid)
             {
-                nTipoDb = (byte)nTDb;
+                nTipoDb = nTDb;
                 strGuidSic = strGuid;
             }
 
@@ -108,7 +108,7 @@ namespace ReviLink2k25n
 
             public CSMosCapInfo(byte nTDb, string strGuid)
             {
-                nTipoDb = (byte)nTDb;
+                nTipoDb = nTDb;
                 strGuidCap = strGuid;
             }
 
@@ -127,7 +127,7 @@ namespace ReviLink2k25n
 
             public CSMosManInfo(byte nTDb, string strGuid)
             {
-                nTipoDb = (byte)nTDb;
+                nTipoDb = nTDb;
                 strGuidMan = strGuid;
             }
 

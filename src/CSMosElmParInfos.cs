@@ -25,9 +25,9 @@ namespace ReviLink2k25n
         //--------------------------------------------------------------------------------------------------------
         public bool LoadListaParametri(Autodesk.Revit.DB.Element elm, CSMosDocParInfos parametriMosaico = null)
         {
-            string strFileName = "";
+            string strMsg = "";
 
-            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strFileName);
+            CSMosaicoProjectData pro = CSMosaicoProjectDataSerializer.GetMosaicoProjectData(ref strMsg);
 
             foreach (MosaicoParameter item in pro.CreateMosaicoParameters().Parameters)
             {
@@ -35,7 +35,7 @@ namespace ReviLink2k25n
             }
 
             // A project data that could not be read leaves a message: then false.
-            return String.IsNullOrEmpty(strFileName);
+            return String.IsNullOrEmpty(strMsg);
         }
 
         /// <summary>
@@ -44,14 +44,14 @@ namespace ReviLink2k25n
         /// </summary>
         void LoadParametro(Element elm, MosaicoParameter mpar, CSMosDocParInfos parametriMosaico = null)
         {
-            string strNameAdded = "";
-            mpar.CalculateValue(elm, out strNameAdded);
+            string strValore = "";
+            mpar.CalculateValue(elm, out strValore);
             _ListaParametri.Add(new CSMosElmParInfo()
             {
                 StrNome = mpar.Name,
-                StrValore = strNameAdded
+                StrValore = strValore
             });
-            parametriMosaico?.AddValoreParametro(mpar.Name, strNameAdded);
+            parametriMosaico?.AddValoreParametro(mpar.Name, strValore);
         }
 
         // scrive la lista dei parametri Mosaico sul file xml

@@ -26,19 +26,17 @@ namespace ReviLink2k25n
                     // and empty data is returned instead of an error.
                     return new CSMosaicoProjectData();
                 }
-                var entities = CSGlobals.ActiveDocument.ProjectInformation.GetEntity(schema);
-                if (!entities.IsValid())
+                var entity = CSGlobals.ActiveDocument.ProjectInformation.GetEntity(schema);
+                if (!entity.IsValid())
                 {
                     return new CSMosaicoProjectData();
                 }
 
                 // The stored Version field is read but not used; the version inside the JSON
                 // decides how the data is converted.
-                var version = entities.Get<String>(schema.GetField("Version"));
-                var str = entities.Get<String>(schema.GetField("Data"));
-                var data = JsonConvert.DeserializeObject<CSMosaicoProjectData>(str);
-
-                return data;
+                var version = entity.Get<String>(schema.GetField("Version"));
+                var str = entity.Get<String>(schema.GetField("Data"));
+                return JsonConvert.DeserializeObject<CSMosaicoProjectData>(str);
             }
             catch (Exception ex)
             {
@@ -71,8 +69,7 @@ namespace ReviLink2k25n
             schemaBuilder.AddSimpleField("Version", typeof(String)).SetDocumentation("Version");
             schemaBuilder.AddSimpleField("Data", typeof(String)).SetDocumentation("Mosaico Project Data");
 
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         //------------------------------------------------------------------------------------
