@@ -42,8 +42,7 @@ namespace ReviLink2k25n
         public MosaicoParameter Copy()
         {
             string strMosaicoParameter = JsonConvert.SerializeObject(this);
-            var mosaicoParameter = JsonConvert.DeserializeObject<MosaicoParameter>(strMosaicoParameter);
-            return mosaicoParameter;
+            return JsonConvert.DeserializeObject<MosaicoParameter>(strMosaicoParameter);
         }
 
 
@@ -193,7 +192,7 @@ namespace ReviLink2k25n
                 where 
                 (item != null) &&
                 (item is ElementType) &&
-                ((item as ElementType).Category != null)
+                (item.Category != null)
                 && famNames.Contains((item as ElementType).FamilyName)
                 group item by item.Category.Id.Value.ToString() into g
                 select g.Key;

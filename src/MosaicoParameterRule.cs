@@ -83,8 +83,7 @@ namespace ReviLink2k25n
         public MosaicoParameterRule Copy()
         {
             string strMosaicoParameterRule = JsonConvert.SerializeObject(this);
-            var mosaicoParameterRule = JsonConvert.DeserializeObject<MosaicoParameterRule>(strMosaicoParameterRule);
-            return mosaicoParameterRule;
+            return JsonConvert.DeserializeObject<MosaicoParameterRule>(strMosaicoParameterRule);
         }
         
         /// <summary>
@@ -273,7 +272,7 @@ namespace ReviLink2k25n
                         {
                             if (parItem.ClassPropertyName == "((FamilyInstance)this).FromRoom")
                             {
-                                if ((instanceElm as FamilyInstance) is FamilyInstance famInstance)
+                                if (instanceElm is FamilyInstance famInstance)
                                 {
                                     // For a non-family instance, or when there is no room, both
                                     // lists stay empty and the slot comes out blank.
@@ -291,7 +290,7 @@ namespace ReviLink2k25n
                             }
                             else if (parItem.ClassPropertyName == "((FamilyInstance)this).ToRoom")
                             {
-                                if ((instanceElm as FamilyInstance) is FamilyInstance famInstance)
+                                if (instanceElm is FamilyInstance famInstance)
                                 {
                                     elm = famInstance.Ext_GetToRoom();
 
@@ -307,7 +306,7 @@ namespace ReviLink2k25n
                             }
                             else if (parItem.ClassPropertyName == "((FamilyInstance)this).Room")
                             {
-                                if ((instanceElm as FamilyInstance) is FamilyInstance famInstance)
+                                if (instanceElm is FamilyInstance famInstance)
                                 {
                                     elm = famInstance.Ext_GetRoom();
                                     if (elm != null)
@@ -470,7 +469,7 @@ namespace ReviLink2k25n
                                         // For this built-in parameter the id is a built-in
                                         // category value and not an element, so the name is taken
                                         // from the document's categories.
-                                        if (-1140363L == parItem.BuiltInParam)
+                                        if ((long)BuiltInParameter.ELEM_CATEGORY_PARAM_MT == parItem.BuiltInParam)
                                         {
                                             // Qui il parametro category essendo di tipo ElementId è di tipo StorageType.ElementId ma non è possibile recuperare l'elemento categoria
                                             // ma solo la categoria come enumeratore . In questo caso recuperiamo il nome della categoria in questo modo .

@@ -77,8 +77,7 @@ namespace ReviLink2k25n
             // A JSON round trip gives a deep copy that shares no lists with this object, and it
             // also gives fresh ids to the allocator.
             var serialized = JsonConvert.SerializeObject(this);
-            var deserialized = JsonConvert.DeserializeObject<MosaicoParameters>(serialized);
-            return deserialized;
+            return JsonConvert.DeserializeObject<MosaicoParameters>(serialized);
         }
 
         //--------------------------------------------------------------------------------------------------------------------

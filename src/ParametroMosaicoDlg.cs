@@ -131,15 +131,15 @@ namespace ReviLink2k25n
             List<BuiltInCategory> categories = new List<BuiltInCategory>();
             // This walks every BuiltInCategory value. get_Item can throw for values the document
             // does not know, and those are skipped.
-            foreach (BuiltInCategory bipar in Enum.GetValues(typeof(BuiltInCategory)))
+            foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
             {
                 Category cat = null;
                 try
                 {
-                    cat = CSGlobals.ActiveDocument.Settings.Categories.get_Item(bipar);
+                    cat = CSGlobals.ActiveDocument.Settings.Categories.get_Item(bic);
                     if (cat != null && cat.CategoryType == CategoryType.Model)
                     {
-                        categories.Add(bipar);
+                        categories.Add(bic);
                     }
                 }
                 catch (Exception)
@@ -158,7 +158,7 @@ namespace ReviLink2k25n
             // Only types whose category is not null are kept. The grouping key is the category id
             // written as a string.
             TypesByCategory = elemCollTypes.Select(item => CSGlobals.ActiveDocument.GetElement(item.GetTypeId()))
-                                           .Where(item => item != null && item is ElementType && (item as ElementType).Category != null)
+                                           .Where(item => item != null && item is ElementType && item.Category != null)
                                            .GroupBy(item => item.Category.Id.Value.ToString())
                                            .ToDictionary(item => item.Key, item => new HashSet<Element>(item));
 
@@ -176,7 +176,7 @@ namespace ReviLink2k25n
                                                  ElementId typeId = item.GetTypeId();
                                                  if (!item.Ext_IsVisibleByUser()) return false;                //no elementi nascosti all'utente
                                                  if (typeId == null) return true;
-                                                 if (typeId.Value == -1) return true;
+                                                 if (typeId == ElementId.InvalidElementId) return true;
                                                  return false;
                                             })
                                             .GroupBy(item => item.Category.Id.Value.ToString())
@@ -208,8 +208,8 @@ namespace ReviLink2k25n
 
                                               if (fi != null && fi.Category != null)
                                               {
-                                                  long idel = fi.Category.Id.Value;
-                                                  if (idel == (long)BuiltInCategory.OST_DuctTerminal || idel == (long)BuiltInCategory.OST_DuctTerminalLining)
+                                                  long catId = fi.Category.Id.Value;
+                                                  if (catId == (long)BuiltInCategory.OST_DuctTerminal || catId == (long)BuiltInCategory.OST_DuctTerminalLining)
                                                   {
                                                       // per i diffusori prendo sempre la caratteristica termica presente nel locale in cui si trova il from
                                                       var froms = g.Select(el =>
@@ -233,16 +233,16 @@ namespace ReviLink2k25n
                                                       var tos = g.Select(el =>
                                                       {
                                                           FamilyInstance fiel = el as FamilyInstance;
-                                                          Room froom = null;
+                                                          Room toRoom = null;
                                                           try
                                                           {
-                                                              froom = fiel.Ext_GetToRoom();
+                                                              toRoom = fiel.Ext_GetToRoom();
                                                           }
                                                           catch (Exception)
                                                           {
                                                               return null;
                                                           }
-                                                          return froom;
+                                                          return toRoom;
 
                                                       });
                                                       res.ToRoom = tos.FirstOrDefault(r => r != null);
@@ -252,16 +252,16 @@ namespace ReviLink2k25n
                                                       var rooms = g.Select(el =>
                                                       {
                                                           FamilyInstance fiel = el as FamilyInstance;
-                                                          Room froom = null;
+                                                          Room room = null;
                                                           try
                                                           {
-                                                              froom = fiel.Ext_GetRoom();
+                                                              room = fiel.Ext_GetRoom();
                                                           }
                                                           catch (Exception)
                                                           {
                                                               return null;
                                                           }
-                                                          return froom;
+                                                          return room;
 
                                                       });
                                                       res.Room = rooms.FirstOrDefault(r => r != null);
@@ -280,13 +280,13 @@ namespace ReviLink2k25n
         {
             //1) Raccolgo tutte le categorie supportate (tutte le categorie model)
             List<BuiltInCategory> categories = new List<BuiltInCategory>();
-            foreach (BuiltInCategory bipar in Enum.GetValues(typeof(BuiltInCategory)))
+            foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
             {
                 try
                 {
-                    Category cat = CSGlobals.ActiveDocument.Settings.Categories.get_Item(bipar);
+                    Category cat = CSGlobals.ActiveDocument.Settings.Categories.get_Item(bic);
                     if (cat != null && cat.CategoryType == CategoryType.Model)
-                        categories.Add(bipar);
+                        categories.Add(bic);
                 }
                 catch { }
             }
@@ -326,13 +326,13 @@ namespace ReviLink2k25n
                                           });
             // 4) Creo il Dictionary da utilizzare nel TreeView delle Categorie
             TypesByCategory = elementsCollected.Select(item => CSGlobals.ActiveDocument.GetElement(item.GetTypeId()))
-                                           .Where(item => item != null && item is ElementType && (item as ElementType).Category != null)
+                                           .Where(item => item != null && item is ElementType && item.Category != null)
                                            .GroupBy(item => item.Category.Id.Value.ToString())
                                            .ToDictionary(item => item.Key, item => new HashSet<Element>(item));
 
             //5) Carico tutte le categorie e famiglie senza tipo per la visione dei parametri
             Dictionary<string, HashSet<Element>> noTypesByCategory = elementsCollected
-                                            .Where(item => item.GetTypeId() == null || item.GetTypeId().Value == -1)
+                                            .Where(item => item.GetTypeId() == null || item.GetTypeId() == ElementId.InvalidElementId)
                                             .GroupBy(item => item.Category.Id.Value.ToString())
                                             .ToDictionary(g => g.Key, g => new HashSet<Element>(g));
 
@@ -565,17 +565,17 @@ namespace ReviLink2k25n
         /// <summary>
         /// Funzione che riceve una categoria e restituisce un dictionary raggruppato per famiglia
         /// </summary>
-        /// <param name="catName"></param>
+        /// <param name="catId"></param>
         /// <returns></returns>
-        private static Dictionary<string, HashSet<Element>> GetFamiliesByCategory(string catName)
+        private static Dictionary<string, HashSet<Element>> GetFamiliesByCategory(string catId)
         {
             // A key mapped to null marks a category with no types. It returns null just like an
             // unknown id, and callers then use the no-type sample instead.
-            if (TypesByCategory.ContainsKey(catName) && TypesByCategory[catName] != null)
+            if (TypesByCategory.ContainsKey(catId) && TypesByCategory[catId] != null)
             {
                 // The types are grouped by FamilyName. Families with the same name in different
                 // categories are therefore told apart only by the category they are reached from.
-                return TypesByCategory[catName].GroupBy(item => (item as ElementType).FamilyName)
+                return TypesByCategory[catId].GroupBy(item => (item as ElementType).FamilyName)
                                                  .ToDictionary(item => item.Key,
                                                                item => new HashSet<Element>(item));
             }
@@ -617,9 +617,9 @@ namespace ReviLink2k25n
                     }
                     else
                     {
-                        foreach (string famId in typesByFamily.Keys)
+                        foreach (string famName in typesByFamily.Keys)
                         {
-                            HashSet<Element> types = typesByFamily[famId];
+                            HashSet<Element> types = typesByFamily[famName];
                             GetTypeParameters(types, ref typeParameters);
                             GetInstanceParameters(types, ref instanceParameters);
                         }
@@ -630,11 +630,11 @@ namespace ReviLink2k25n
                     Dictionary<string, HashSet<Element>> typesByFamily = GetFamiliesByCategory(catId);
                     if (typesByFamily != null)
                     {
-                        foreach (string famId in typesByFamily.Keys)
+                        foreach (string famName in typesByFamily.Keys)
                         {
-                            if (currentRule.FamilyNames.Contains(famId))
+                            if (currentRule.FamilyNames.Contains(famName))
                             {
-                                HashSet<Element> types = typesByFamily[famId];
+                                HashSet<Element> types = typesByFamily[famName];
                                 GetTypeParameters(types, ref typeParameters);
                                 GetInstanceParameters(types, ref instanceParameters);
                             }
@@ -885,7 +885,7 @@ namespace ReviLink2k25n
                         if (idef != null)
                         {
                             //parametro Built in (se il parametro è -1 è parametro di materiale termico)
-                            if ((long)idef.BuiltInParameter == -1)
+                            if (idef.BuiltInParameter == BuiltInParameter.INVALID)
                             {
                                 instanceParameters.Add(new ParameterItem()
                                 {
@@ -1493,7 +1493,6 @@ namespace ReviLink2k25n
             }
 
             int ruleId = (int)listViewRules.SelectedItems[0].Tag;
-            int index = listViewRules.SelectedItems[0].Index;
             _currentRuleId = ruleId;
 
             //carica la regola così selezionata
@@ -1508,10 +1507,10 @@ namespace ReviLink2k25n
         private MosaicoParameterRule AddRule()
         {
             MosaicoParameterRule newRule = new MosaicoParameterRule();
-            // AddRule returns a negative index when it refuses the rule, and then nothing is added
+            // AddRule returns a negative id when it refuses the rule, and then nothing is added
             // to the list.
-            int newruleIndex = MosaicoParameter.AddRule(newRule);
-            if (newruleIndex >= 0)
+            int newRuleId = MosaicoParameter.AddRule(newRule);
+            if (newRuleId >= 0)
                 return newRule;
 
             return null;
@@ -1733,11 +1732,11 @@ namespace ReviLink2k25n
                         validCat = true;
                         foreach (string parName in parNamesNotAvailable)
                         {
-                            ParameterItem type = null;
-                            if (typePars != null) type = typePars.FirstOrDefault(item => item.DefinitionName == parName);
+                            ParameterItem foundPar = null;
+                            if (typePars != null) foundPar = typePars.FirstOrDefault(item => item.DefinitionName == parName);
                             // A category with no types looks only at its instance parameters.
-                            if (type == null) type = instancePars.FirstOrDefault(item => item.DefinitionName == parName);
-                            if (type == null)
+                            if (foundPar == null) foundPar = instancePars.FirstOrDefault(item => item.DefinitionName == parName);
+                            if (foundPar == null)
                             {
                                 validCat = false;
                                 break;
@@ -1765,9 +1764,9 @@ namespace ReviLink2k25n
                             foreach (string parName in parNamesNotAvailable)
                             {
                                 // Family nodes always hold types, so typePars is filled here.
-                                ParameterItem type = typePars.FirstOrDefault(item => item.DefinitionName == parName);
-                                if (type == null) type = instancePars.FirstOrDefault(item => item.DefinitionName == parName);
-                                if (type == null)
+                                ParameterItem foundPar = typePars.FirstOrDefault(item => item.DefinitionName == parName);
+                                if (foundPar == null) foundPar = instancePars.FirstOrDefault(item => item.DefinitionName == parName);
+                                if (foundPar == null)
                                 {
                                     validFam = false;
                                     break;
@@ -1874,9 +1873,8 @@ namespace ReviLink2k25n
             // The caret is read before Text is assigned, because assigning Text resets the
             // selection. The name replaces the selected text, or it is inserted at the caret.
             int selectionStart = textBoxRule.SelectionStart;
-            string str = item.DefinitionName;
             textBoxRule.Text = textBoxRule.Text.Remove(textBoxRule.SelectionStart, textBoxRule.SelectionLength);
-            textBoxRule.Text = textBoxRule.Text.Insert(selectionStart, str);
+            textBoxRule.Text = textBoxRule.Text.Insert(selectionStart, item.DefinitionName);
             ShowRuleErrors(_currentRuleId);
 
         }
