@@ -506,14 +506,14 @@ namespace ReviLink2k25n
             /// Every article in the info is checked on its height, width, length, unit price and
             /// quantity formulas.
             /// </summary>
-            internal void CheckFormulasParameters(Element elem, CSMosElemInfo infosE)
+            internal void CheckFormulasParameters(Element elem, CSMosElemInfo infos)
             {
                 if (elem == null)
                     return;
-                if (infosE == null)
+                if (infos == null)
                     return;
 
-                foreach (CSMosElemInfo.CSMosArtInfo artInfo in infosE._ArtList)
+                foreach (CSMosElemInfo.CSMosArtInfo artInfo in infos._ArtList)
                 {
                     // Each of these formulas is split on quotes and scanned for parameter
                     // references in turn.
@@ -527,10 +527,9 @@ namespace ReviLink2k25n
 
             void CheckFormulaParameters(Element elem, CSMosElemInfo.CSMosArtInfo artInfo, string formula)
             {
-                CSCache.CSDocCache doc = null;
                 // Getting the cache of the element's document can itself start a full load when
                 // that cache is missing.
-                doc = CSGlobals.RL._Cache.GetOrCreateCachedDoc(elem.Document);
+                CSCache.CSDocCache docCache = CSGlobals.RL._Cache.GetOrCreateCachedDoc(elem.Document);
 
                 // Formula text is split on double quotes, so the odd-indexed pieces are the quoted
                 // names; for example, "Dimensioni-Altezza"*2 splits into an empty string,
@@ -543,8 +542,8 @@ namespace ReviLink2k25n
 
                     // Names that contain any entry of RevitPropInfo2.PrivateNames are skipped, so
                     // they never raise a missing-parameter issue.
-                    string notFoundParam = RevitPropInfo2.PrivateNames.FirstOrDefault(item => grParName.Contains(item));
-                    if (notFoundParam == null)
+                    string privateName = RevitPropInfo2.PrivateNames.FirstOrDefault(item => grParName.Contains(item));
+                    if (privateName == null)
                     {
                         // A quoted name is checked only when it has exactly one dash, in the form
                         // group-name; names with no dash or more than one dash are not checked at
@@ -596,7 +595,7 @@ namespace ReviLink2k25n
                                 // Issues are added to the cache of the element's document,
                                 // fetched or created at the top of this method, whose
                                 // ValidateFormulasParameters shows them.
-                                doc.IssueManager.AddFormulaParameterIssue(new CSFormulaParameterIssue()
+                                docCache.IssueManager.AddFormulaParameterIssue(new CSFormulaParameterIssue()
                                 {
                                     Element = elem,
                                     ArtInfo = artInfo,
@@ -824,7 +823,7 @@ namespace ReviLink2k25n
                             // The exclusion flag is stored as 1 or 0 so that it can be used as a
                             // numeric value.
                             int nEsclusione = (part.Excluded == true) ? 1 : 0;
-                            RevitPropInfo2 excludeInfoE = new RevitPropInfo2("Esclusione", (object)nEsclusione);
+                            RevitPropInfo2 excludeInfoE = new RevitPropInfo2("Esclusione", nEsclusione);
                             ParamArray.Add(excludeInfoE);
 
                             CSGlobals.GetMaterialsAreaVolumeAttribData(part, ref ParamArray);
@@ -923,7 +922,7 @@ namespace ReviLink2k25n
                             {
                                 // The member count is stored as a numeric value; a null member
                                 // list adds no entry.
-                                RevitPropInfo2 counterInfo = new RevitPropInfo2("Numero elementi", (object)lstElements.Count);
+                                RevitPropInfo2 counterInfo = new RevitPropInfo2("Numero elementi", lstElements.Count);
                                 ParamArray.Add(counterInfo);
                             }
 
@@ -968,7 +967,6 @@ namespace ReviLink2k25n
                                 MullionType mt = (MullionType)doc.GetElement(Elem.GetTypeId());
                                 strNomeFamiglia = CSGlobals.GetFamilyName(mt);
 
-                                Family family = mt?.Family;
                                 if (mt != null && mt.GetOrderedParameters().Count > 0)
                                 {
                                     strDatiMosaicoT += GetMosaicoAttribData(mt.GetOrderedParameters(), ref ParamArray, ref bHasTipoCosto);

@@ -187,8 +187,8 @@ namespace ReviLink2k25n
 
                         if (isType)
                         {
-                            string elemUniqueId = cachedDoc.Elementi[delElem.UniqueId]._UniqueIdTipo;
-                            ElementType docElem = doc.GetElement(elemUniqueId) as ElementType;
+                            string typeUniqueId = cachedDoc.Elementi[delElem.UniqueId]._UniqueIdTipo;
+                            ElementType docElem = doc.GetElement(typeUniqueId) as ElementType;
                             cachedDoc.RemoveCachedElemsOfType(docElem);
                         }
                         else
@@ -296,12 +296,11 @@ namespace ReviLink2k25n
 
                             if ((null != CSGlobals.RL._ReviServer) && (!String.IsNullOrEmpty(_strFileName)))
                             {
-                                UnicodeEncodingWithoutPreamble strEncoding = new UnicodeEncodingWithoutPreamble();
                                 // The request file is written with code page 1252, and the same
                                 // encoding is passed to the reader below. Both sides must agree,
                                 // or the unique ids read back will not match the cache keys.
                                 Encoding encoding = System.Text.Encoding.GetEncoding(1252);
-                                using StreamWriter objReader = new StreamWriter(_strFileName, false, encoding);
+                                using StreamWriter objWriter = new StreamWriter(_strFileName, false, encoding);
 
                                 bool bNeedRecalc = false;
 
@@ -317,8 +316,8 @@ namespace ReviLink2k25n
                                             // the type unique id, the type article string, the
                                             // element unique id and the element article string. A
                                             // single "0" line after the last record ends the list.
-                                            objReader.WriteLine("1");
-                                            objReader.WriteLine(elemento.Value._UniqueIdTipo);
+                                            objWriter.WriteLine("1");
+                                            objWriter.WriteLine(elemento.Value._UniqueIdTipo);
                                             String strCode;
                                             // The type articles are sent only when the element
                                             // inherits them; otherwise an empty type string is
@@ -331,11 +330,11 @@ namespace ReviLink2k25n
                                             // against the element's own parameters before sending,
                                             // so every instance can be priced with its own values.
                                             CSGlobals.ProcessArtsFormule(ref strCode, elemento.Value.ParametriMosaico);
-                                            objReader.WriteLine(strCode);
-                                            objReader.WriteLine(elemento.Value._UniqueId);
+                                            objWriter.WriteLine(strCode);
+                                            objWriter.WriteLine(elemento.Value._UniqueId);
                                             strCode = elemento.Value._InfosE.ArtsToString();
                                             CSGlobals.ProcessArtsFormule(ref strCode, elemento.Value.ParametriMosaico);
-                                            objReader.WriteLine(strCode);
+                                            objWriter.WriteLine(strCode);
 
                                             bNeedRecalc = true;
                                         }
@@ -345,8 +344,8 @@ namespace ReviLink2k25n
                                             elemento.Value._bRicalcolateNeeded = false;
                                         }
                                 }
-                                objReader.WriteLine("0");
-                                objReader.Close();
+                                objWriter.WriteLine("0");
+                                objWriter.Close();
 
                                 if (bNeedRecalc)
                                 {
@@ -992,12 +991,12 @@ namespace ReviLink2k25n
             UpdaterRegistry.RegisterUpdater(updater);
 
             // Add the element filter for the updater registry
-            ElementClassFilter curveElementsFilter = new ElementClassFilter(typeof(CurveElement), true);
+            ElementClassFilter nonCurveElementsFilter = new ElementClassFilter(typeof(CurveElement), true);
 
             // The updater reacts to any change on elements that are not curve elements, since the
             // class filter is inverted, and to their deletion.
-            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), curveElementsFilter, Element.GetChangeTypeAny());
-            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), curveElementsFilter, Element.GetChangeTypeElementDeletion());
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), nonCurveElementsFilter, Element.GetChangeTypeAny());
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), nonCurveElementsFilter, Element.GetChangeTypeElementDeletion());
 
         }
 

@@ -7,7 +7,7 @@ using System.Linq;
 namespace ReviLink2k25n
 {
     /// <summary>
-    /// Classe per accelerare il caricamento della cache e la gestione dei parametri Revit.\n
+    /// Classe per accelerare il caricamento della cache e la gestione dei parametri Revit.
     /// Utilizza LINQ e strutture ottimizzate per ridurre tempi di caricamento.
     /// </summary>
     public class FastCache
@@ -81,7 +81,7 @@ namespace ReviLink2k25n
             Dictionary<ElementId, IList<Parameter>> paramCache = new Dictionary<ElementId, IList<Parameter>>();
 
             // Dizionario di attributi pre-caricati per gli elementi
-            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCostoE)> attribDataCache = 
+            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCosto)> attribDataCache = 
                 new Dictionary<ElementId, (string, List<RevitPropInfo2>, bool)>();
 
             foreach (ElementId id in elementIds)
@@ -128,7 +128,7 @@ namespace ReviLink2k25n
         private static CSCache.CSElemCache CreateElemCache(Document doc, Element elem, 
             Dictionary<ElementId, Element> typeDict = null, 
             Dictionary<ElementId, IList<Parameter>> paramCache = null,
-            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCostoE)> attribDataCache = null)
+            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCosto)> attribDataCache = null)
         {
             if (elem == null || !CSGlobals.IsElementoAssociable(elem))
                 return null;
@@ -169,17 +169,14 @@ namespace ReviLink2k25n
             }
 
             // Usa parametri precaricati se disponibili, altrimenti li carica
-            IList<Parameter> typeParams = paramCache != null && paramCache.ContainsKey(elem.Id) ? 
+            IList<Parameter> elemParams = paramCache != null && paramCache.ContainsKey(elem.Id) ? 
                 paramCache[elem.Id] : elem.GetOrderedParameters();
-            // Despite the names, instParams holds the type's parameters and typeParams (above) the
-            // instance's; callers below pass them by that meaning, so keep the swap consistent if
-            // renaming.
-            IList<Parameter> instParams = elemType != null ? 
+            IList<Parameter> typeParams = elemType != null ? 
                 (paramCache != null && paramCache.ContainsKey(elemType.Id) ? paramCache[elemType.Id] : elemType.GetOrderedParameters()) 
                 : null;
 
             // Helper per leggere parametri e dati attributo
-            Func<ElementId, IList<Parameter>, (string codice, List<RevitPropInfo2> info, bool hasCostoE)> getAttribDataFunc = 
+            Func<ElementId, IList<Parameter>, (string codice, List<RevitPropInfo2> info, bool hasCosto)> getAttribDataFunc = 
                 (id, parameters) => {
                     if (parameters == null)
                         return ("", new List<RevitPropInfo2>(), false);
@@ -209,25 +206,25 @@ namespace ReviLink2k25n
                     if (elemType is WallType wallType)
                     {
                         strFamiglia = CSGlobals.GetFamilyName(wallType);
-                        // Parametri dal tipo (instanceParams)
-                        if (instParams != null && instParams.Count > 0)
+                        // Parametri dal tipo (typeParams)
+                        if (typeParams != null && typeParams.Count > 0)
                         {
-                            var result = getAttribDataFunc(elemType.Id, instParams);
+                            var result = getAttribDataFunc(elemType.Id, typeParams);
                             // The wall type's code goes to the T (type) slot and its cost flag to
                             // hasCostoF; the instance below fills the E slot and hasCostoE.
                             mosaicoCodiceT += result.codice;
                             attributeInfo.AddRange(result.info);
-                            hasCostoF = result.hasCostoE;
+                            hasCostoF = result.hasCosto;
                             uidTI = wallType.UniqueId;
                         }
                     }
 
-                    if (typeParams != null && typeParams.Count > 0)
+                    if (elemParams != null && elemParams.Count > 0)
                     {
-                        var result = getAttribDataFunc(elem.Id, typeParams);
+                        var result = getAttribDataFunc(elem.Id, elemParams);
                         mosaicoCodiceE += result.codice;
                         attributeInfo.AddRange(result.info);
-                        hasCostoE = result.hasCostoE;
+                        hasCostoE = result.hasCosto;
                     }
 
                     // Calcola lo spessore se è un elemento Wall
@@ -247,10 +244,10 @@ namespace ReviLink2k25n
 
                 case CSGlobals.TipoElemento.TEPART:
                     // Prendi parametri dalla partizione
-                    var partResult = getAttribDataFunc(elem.Id, typeParams);
+                    var partResult = getAttribDataFunc(elem.Id, elemParams);
                     mosaicoCodiceE += partResult.codice;
                     attributeInfo.AddRange(partResult.info);
-                    hasCostoE = partResult.hasCostoE;
+                    hasCostoE = partResult.hasCosto;
 
                     // Parte-specific data
                     attributeInfo.Add(new RevitPropInfo2("Esclusione", (((Part)elem).Excluded == true) ? 1 : 0));
@@ -268,23 +265,23 @@ namespace ReviLink2k25n
 
                 default:
                     // Parametri dal tipo
-                    if (elemType != null && instParams != null && instParams.Count > 0)
+                    if (elemType != null && typeParams != null && typeParams.Count > 0)
                     {
                         strFamiglia = CSGlobals.GetFamilyName(elemType);
-                        var resultT = getAttribDataFunc(elemType.Id, instParams);
+                        var resultT = getAttribDataFunc(elemType.Id, typeParams);
                         mosaicoCodiceT += resultT.codice;
                         attributeInfo.AddRange(resultT.info);
-                        hasCostoF = resultT.hasCostoE;
+                        hasCostoF = resultT.hasCosto;
                         uidTI = elemType.UniqueId;
                     }
 
                     // Parametri dall'istanza
-                    if (typeParams != null && typeParams.Count > 0)
+                    if (elemParams != null && elemParams.Count > 0)
                     {
-                        var resultE = getAttribDataFunc(elem.Id, typeParams);
+                        var resultE = getAttribDataFunc(elem.Id, elemParams);
                         mosaicoCodiceE += resultE.codice;
                         attributeInfo.AddRange(resultE.info);
-                        hasCostoE = resultE.hasCostoE;
+                        hasCostoE = resultE.hasCosto;
                     }
 
                     // Calcola area e volume
@@ -381,7 +378,7 @@ namespace ReviLink2k25n
             Dictionary<ElementId, IList<Parameter>> paramCache = new Dictionary<ElementId, IList<Parameter>>();
 
             // Dizionario di attributi pre-caricati per gli elementi
-            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCostoE)> attribDataCache = 
+            Dictionary<ElementId, (string codice, List<RevitPropInfo2> info, bool hasCosto)> attribDataCache = 
                 new Dictionary<ElementId, (string, List<RevitPropInfo2>, bool)>();
 
             foreach (Element elem in elements)
