@@ -161,37 +161,37 @@ namespace ReviLink2k25n
         public List<FormulaParameterIssueInfo> GetElemParamsName(Element elem)
         {
             if (elem == null) return null;
-            ElementId elemId = elem.GetTypeId();
-            if (_elemParameters.ContainsKey(elemId))
+            ElementId typeId = elem.GetTypeId();
+            if (_elemParameters.ContainsKey(typeId))
             {
-                return _elemParameters[elemId];
+                return _elemParameters[typeId];
             }
 
             // The same name can appear both as an instance and as a type parameter.
             List<FormulaParameterIssueInfo> result = new List<FormulaParameterIssueInfo>(); //Nota: Potrebbe doppiare il parametro! Si va avanti lo stesso ed va meglio anche perchè verrà richiesto all'utente da quale sceglierlo se capita.
             bool bIsWritable = false;
-            List<RevitPropInfo2> list1 = new List<RevitPropInfo2>();
-            CSCache.CSElemCache.GetMosaicoAttribData(elem.GetOrderedParameters(), ref list1, ref bIsWritable);
-            result.AddRange(list1.Select(item => new FormulaParameterIssueInfo
+            List<RevitPropInfo2> lstParamsIstanza = new List<RevitPropInfo2>();
+            CSCache.CSElemCache.GetMosaicoAttribData(elem.GetOrderedParameters(), ref lstParamsIstanza, ref bIsWritable);
+            result.AddRange(lstParamsIstanza.Select(item => new FormulaParameterIssueInfo
             {
                 Name = item.strPName,
                 IsTypeParameter = false,
             }));
 
-            Element elType = elem.Document.GetElement(elemId);
+            Element elType = elem.Document.GetElement(typeId);
             if (elType != null)
             {
-                List<RevitPropInfo2> list2 = new List<RevitPropInfo2>();
-                CSCache.CSElemCache.GetMosaicoAttribData(elType.GetOrderedParameters(), ref list2, ref bIsWritable);
-                result.AddRange(list2.Select(item => new FormulaParameterIssueInfo
+                List<RevitPropInfo2> lstParamsTipo = new List<RevitPropInfo2>();
+                CSCache.CSElemCache.GetMosaicoAttribData(elType.GetOrderedParameters(), ref lstParamsTipo, ref bIsWritable);
+                result.AddRange(lstParamsTipo.Select(item => new FormulaParameterIssueInfo
                 {
                     Name = item.strPName,
                     IsTypeParameter = true
                 }));
             }
             
-            _elemParameters.Add(elemId, result.OrderBy(item=>item.Name).ToList());
-            return _elemParameters[elemId];
+            _elemParameters.Add(typeId, result.OrderBy(item=>item.Name).ToList());
+            return _elemParameters[typeId];
         }
 
         public string GetCurrentIssueDesc()
@@ -264,9 +264,9 @@ namespace ReviLink2k25n
         /// </summary>
         public FormulaParameterIssueInfo? GetCurrentIssueElemParam(int elemParamsIndex)
         {
-            var elemId = CurrentIssue.Element.GetTypeId();
+            var typeId = CurrentIssue.Element.GetTypeId();
             List<FormulaParameterIssueInfo> parInfo = null;
-            if (!_elemParameters.TryGetValue(elemId, out parInfo))
+            if (!_elemParameters.TryGetValue(typeId, out parInfo))
             {
                 return null;
             }
@@ -304,9 +304,9 @@ namespace ReviLink2k25n
             {
                 if (outParameter.HasValue)
                 {
-                    string formulationsinfo1 = outParameter.AsString();
-                    formulationsinfo1 = formulationsinfo1.Replace(frmParamFull, replacedParamFull);
-                    outParameter.Set(formulationsinfo1);
+                    string strInfoTipo = outParameter.AsString();
+                    strInfoTipo = strInfoTipo.Replace(frmParamFull, replacedParamFull);
+                    outParameter.Set(strInfoTipo);
                 }
             }
 
@@ -315,9 +315,9 @@ namespace ReviLink2k25n
             {
                 if (outParameter.HasValue)
                 {
-                    string formulationsinfo2 = outParameter.AsString();
-                    formulationsinfo2 = formulationsinfo2.Replace(frmParamFull, replacedParamFull);
-                    outParameter.Set(formulationsinfo2);
+                    string strInfoIstanza = outParameter.AsString();
+                    strInfoIstanza = strInfoIstanza.Replace(frmParamFull, replacedParamFull);
+                    outParameter.Set(strInfoIstanza);
                 }
             }
         }

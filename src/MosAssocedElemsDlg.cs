@@ -100,11 +100,11 @@ namespace ReviLink2k25n
             // triggers the single load.
             bSkipUpdate = true;
             this.ListBoxFiltri.SuspendLayout();
-            ListBoxFiltri.SetItemChecked(1, true);
-            ListBoxFiltri.SetItemChecked(2, true);
-            ListBoxFiltri.SetItemChecked(3, true);
+            ListBoxFiltri.SetItemChecked(nIndexArts, true);
+            ListBoxFiltri.SetItemChecked(nIndexCaps, true);
+            ListBoxFiltri.SetItemChecked(nIndexSics, true);
             bSkipUpdate = false;
-            ListBoxFiltri.SetItemChecked(4, true);
+            ListBoxFiltri.SetItemChecked(nIndexMans, true);
             this.ListBoxFiltri.ResumeLayout();
         }
 
@@ -176,7 +176,7 @@ namespace ReviLink2k25n
                 {
                     try
                     {
-                        ((Image)(r.Cells[colImagesIstanza.Index].Value as Bitmap)).Dispose();
+                        (r.Cells[colImagesIstanza.Index].Value as Bitmap).Dispose();
                     }
                     catch (Exception) { }
                 }
@@ -184,7 +184,7 @@ namespace ReviLink2k25n
                 {
                     try
                     {
-                        ((Image)(r.Cells[colImagesTipo.Index].Value as Bitmap)).Dispose();
+                        (r.Cells[colImagesTipo.Index].Value as Bitmap).Dispose();
                     }
                     catch (Exception) { }
                 }
@@ -203,7 +203,7 @@ namespace ReviLink2k25n
             {
                 if (bitmapArts != null)
                 {
-                    (bitmapArts as Image).Dispose();
+                    bitmapArts.Dispose();
                 }
             }
             catch (Exception) { }
@@ -211,7 +211,7 @@ namespace ReviLink2k25n
             try
             {
                 if (bitmapCaps != null){
-                    (bitmapCaps as Image).Dispose();
+                    bitmapCaps.Dispose();
                 }
             }
             catch (Exception) { }
@@ -219,7 +219,7 @@ namespace ReviLink2k25n
             try
             {
                 if (bitmapSics != null){
-                    (bitmapSics as Image).Dispose();
+                    bitmapSics.Dispose();
                 }
             }
             catch (Exception) { }
@@ -227,7 +227,7 @@ namespace ReviLink2k25n
             try
             {
                 if (bitmapMans != null){
-                    (bitmapMans as Image).Dispose();
+                    bitmapMans.Dispose();
                 }
             }
             catch (Exception) { }
@@ -303,7 +303,7 @@ namespace ReviLink2k25n
             // because elements without data are not in the cache. Otherwise only the cached
             // elements are listed. This branch returns early, so the cache branch below never runs
             // when filter 0 is on.
-            if (_bCurFilter[0])
+            if (_bCurFilter[nIndexNoData])
             {
                 ProgressDlg dlg = new ProgressDlg();
                 try
@@ -331,16 +331,15 @@ namespace ReviLink2k25n
                                 // instead.
                                 if (curElem is HostObjAttributes) continue;
                                 if (curElem is FamilySymbol) continue;
-                                CSGlobals.TipoElemento typeElem = CSGlobals.GetTipoElemento(curElem);
                                 Parameter mosCostoParam = null;
                                 if (CSGlobals.GetMosaicoParameters(curElem, out mosCostoParam))
                                 {
                                     if (mosCostoParam != null)
                                     {
-                                        bool bSkip = false;
-                                        // An element is listed only if its cache entry has a
-                                        // UniqueId. Without one, it is skipped and the cache is
-                                        // dropped.
+                                        bool bKeep = false;
+                                        // An element whose cache entry has a UniqueId is listed
+                                        // only if a checked filter matches. Without one, the cache
+                                        // is dropped and the element is listed, with empty flags.
                                         CSCache.CSElemCache curElemCache = new CSCache.CSElemCache(CSGlobals.ActiveDocument, curElem);
                                         if (!string.IsNullOrEmpty(curElemCache._UniqueId))
                                         {
@@ -350,28 +349,27 @@ namespace ReviLink2k25n
                                             // example, with only 0 and 2 checked, an element with
                                             // only capitolati is kept, and an element with only
                                             // articoli is dropped.
-                                            bSkip = (_bCurFilter[0] ? (!curElemCache.HasArticoli && !curElemCache.HasCapitolati && !curElemCache.HasSicurezza &&
+                                            bKeep = (_bCurFilter[nIndexNoData] ? (!curElemCache.HasArticoli && !curElemCache.HasCapitolati && !curElemCache.HasSicurezza &&
                                                 !curElemCache.HasManutenzione) : false) ||
-                                                (_bCurFilter[1] ? curElemCache.HasArticoli : false) ||
-                                                (_bCurFilter[2] ? curElemCache.HasCapitolati : false) ||
-                                                (_bCurFilter[3] ? curElemCache.HasSicurezza : false) ||
-                                                (_bCurFilter[4] ? curElemCache.HasManutenzione : false);
+                                                (_bCurFilter[nIndexArts] ? curElemCache.HasArticoli : false) ||
+                                                (_bCurFilter[nIndexCaps] ? curElemCache.HasCapitolati : false) ||
+                                                (_bCurFilter[nIndexSics] ? curElemCache.HasSicurezza : false) ||
+                                                (_bCurFilter[nIndexMans] ? curElemCache.HasManutenzione : false);
                                         }
                                         else
                                         {
-                                            bSkip = true;
+                                            bKeep = true;
                                             curElemCache = null;
                                         }
-                                        if(bSkip)
+                                        if(bKeep)
                                         {
                                             if (TipoRiepilogo == RiepilogoEnum.Tipi)
                                             {
                                                 ElementId id = curElem.GetTypeId();
                                                 // Instances without a type cannot be grouped, so
                                                 // they are left out of the type view.
-                                                if (id == null || id.IntegerValue == -1){ continue; }
-                                                int idInt = id.IntegerValue;
-                                                string sid = idInt.ToString();
+                                                if (id == null || id == ElementId.InvalidElementId){ continue; }
+                                                string sid = id.IntegerValue.ToString();
                                                 // In type view, only the first instance of each type
                                                 // adds a row. Later instances only raise the count
                                                 // and skip the rest of the loop. So three walls of
@@ -484,18 +482,17 @@ namespace ReviLink2k25n
                                 // if it has at least one checked kind of data. If no kind is
                                 // checked, the grid stays empty.
                                 if ((0 |
-                                    ((curElemCachePair.Value.HasArticoli ? _bCurFilter[1] : false) ? 1 : 0) |
-                                    ((curElemCachePair.Value.HasCapitolati ? _bCurFilter[2] : false) ? 1 : 0) |
-                                    ((curElemCachePair.Value.HasSicurezza ? _bCurFilter[3] : false) ? 1 : 0) |
-                                    ((curElemCachePair.Value.HasManutenzione ? _bCurFilter[4] : false) ? 1 : 0)) == 0)
+                                    ((curElemCachePair.Value.HasArticoli ? _bCurFilter[nIndexArts] : false) ? 1 : 0) |
+                                    ((curElemCachePair.Value.HasCapitolati ? _bCurFilter[nIndexCaps] : false) ? 1 : 0) |
+                                    ((curElemCachePair.Value.HasSicurezza ? _bCurFilter[nIndexSics] : false) ? 1 : 0) |
+                                    ((curElemCachePair.Value.HasManutenzione ? _bCurFilter[nIndexMans] : false) ? 1 : 0)) == 0)
                                 { continue; }
                                 
                                 if (TipoRiepilogo == RiepilogoEnum.Tipi)
                                 {
                                     ElementId id = elem.GetTypeId();
-                                    if (id == null || id.IntegerValue == -1) { continue; }
-                                    int idInt = id.IntegerValue;
-                                    string sid = idInt.ToString();
+                                    if (id == null || id == ElementId.InvalidElementId) { continue; }
+                                    string sid = id.IntegerValue.ToString();
                                     if (typeElementsIds.ContainsKey(sid))
                                     {
                                         int n = typeElementsIds[sid];
@@ -641,9 +638,9 @@ namespace ReviLink2k25n
                                         List<ElementId> allElementsId = new List<ElementId>();
                                         FilteredElementCollector allIstances = GetAllElementsUsingType(CSGlobals.ActiveDocument, typeId);
                                         allElementsId.AddRange(allIstances.Select(item => item.Id));
-                                        foreach (ElementId elemId_1 in allElementsId)
+                                        foreach (ElementId instId in allElementsId)
                                         {
-                                            CSGlobals.SetParamMosaicoCosto(CSGlobals.ActiveDocument.GetElement(elemId_1), null);
+                                            CSGlobals.SetParamMosaicoCosto(CSGlobals.ActiveDocument.GetElement(instId), null);
                                         }
                                     }
                                 }
@@ -683,15 +680,15 @@ namespace ReviLink2k25n
 
                 bSkipUpdate = true;
                 this.ListBoxFiltri.SuspendLayout();
-                ListBoxFiltri.SetItemChecked(1, true);
-                ListBoxFiltri.SetItemChecked(2, true);
-                ListBoxFiltri.SetItemChecked(3, true);
+                ListBoxFiltri.SetItemChecked(nIndexArts, true);
+                ListBoxFiltri.SetItemChecked(nIndexCaps, true);
+                ListBoxFiltri.SetItemChecked(nIndexSics, true);
                 // Item 4 is unchecked and then checked again, so the final SetItemChecked really
                 // changes state. That raises ItemCheck and reloads the grid against the rebuilt
                 // cache. Setting it to a value it already had would raise no event.
-                ListBoxFiltri.SetItemChecked(4, false);
+                ListBoxFiltri.SetItemChecked(nIndexMans, false);
                 bSkipUpdate = false;
-                ListBoxFiltri.SetItemChecked(4, true);
+                ListBoxFiltri.SetItemChecked(nIndexMans, true);
                 this.ListBoxFiltri.ResumeLayout();
             }
         }

@@ -169,9 +169,9 @@ namespace ReviLink2k25n
 			if (treeParametri.SelectedNode!=null)
 			{
 				System.Windows.Forms.TreeNode item = treeParametri.SelectedNode;
-				DataObject doc = CopyItem(ref item);
+				DataObject dao = CopyItem(ref item);
 				// The second argument keeps the data on the clipboard after the dialog closes.
-				Clipboard.SetDataObject(doc, true);
+				Clipboard.SetDataObject(dao, true);
 			}
 		}
 		/// <summary>
@@ -209,9 +209,9 @@ namespace ReviLink2k25n
 				System.Windows.Forms.TreeNode item = (System.Windows.Forms.TreeNode)e.Item;
 				if (CanCopyItem(ref item))
 				{
-					DataObject doc = CopyItem(ref item);
-					if (doc!=null)
-						this.DoDragDrop(doc, DragDropEffects.Copy);
+					DataObject dao = CopyItem(ref item);
+					if (dao!=null)
+						this.DoDragDrop(dao, DragDropEffects.Copy);
 				}
 			}	
 		}
@@ -226,8 +226,8 @@ namespace ReviLink2k25n
 				System.Windows.Forms.TreeNode item = treeParametri.SelectedNode;
 				if (CanCopyItem(ref item))
 				{
-					DataObject doc = CopyItem(ref item);
-					Clipboard.SetDataObject(doc, true);
+					DataObject dao = CopyItem(ref item);
+					Clipboard.SetDataObject(dao, true);
 				}
 			}	
 		}
@@ -282,14 +282,6 @@ namespace ReviLink2k25n
 							// document's current units before they are stored.
 							if (RevitPrm.Ext_HasDisplayUnitType() && RevitPrm.StorageType==StorageType.Double)
 							{
-								try 
-								{
-									ForgeTypeId unitTypeId = RevitPrm.GetUnitTypeId();
-								}
-								catch (Exception ex)
-								{
-		
-								}
 								//traduzione in unità di misura corrente
 								if (UnitUtils.IsUnit(RevitPrm.GetUnitTypeId()))
 								{
@@ -333,7 +325,7 @@ namespace ReviLink2k25n
 										if (dblVal != 0)
 										{
 											strParamValue = dblVal.ToString();
-											rpi = new RevitPropInfo(strParamName, (double)dblVal);
+											rpi = new RevitPropInfo(strParamName, dblVal);
 										}
 										break;
 									case StorageType.ElementId:
@@ -350,7 +342,7 @@ namespace ReviLink2k25n
 										if (intVal!=0)
 										{
 											strParamValue = intVal.ToString();
-											rpi = new RevitPropInfo(strParamName, (int)intVal);
+											rpi = new RevitPropInfo(strParamName, intVal);
 										}
 										break;
 									case StorageType.String:
@@ -376,7 +368,7 @@ namespace ReviLink2k25n
 										if (intVal!=0)
 										{
 											strParamValue = intVal.ToString();
-											rpi = new RevitPropInfo(strParamName, (int)intVal);
+											rpi = new RevitPropInfo(strParamName, intVal);
 										}
 										break;
 								}
@@ -390,11 +382,11 @@ namespace ReviLink2k25n
 									case StorageType.Double:
 										double dblVal = RevitPrm.AsDouble();
 										strParamValue = (dblVal!=0) ? "Si" : "No";
-										rpi = new RevitPropInfo(strParamName, (bool)(dblVal!=0));
+										rpi = new RevitPropInfo(strParamName, (dblVal!=0));
 										break;
 									case StorageType.Integer:
 										strParamValue = (RevitPrm.AsInteger()!=0) ? "Si" : "No";
-										rpi = new RevitPropInfo(strParamName, (bool)(RevitPrm.AsInteger()!=0));
+										rpi = new RevitPropInfo(strParamName, (RevitPrm.AsInteger()!=0));
 										break;
 									case StorageType.String:
 										strParamValue = RevitPrm.AsString();
@@ -418,7 +410,7 @@ namespace ReviLink2k25n
 										if (intVal!=0)
 										{
 											strParamValue = intVal.ToString();
-											rpi = new RevitPropInfo(strParamName, (int)intVal);
+											rpi = new RevitPropInfo(strParamName, intVal);
 										}
 										break;
 								}
@@ -525,7 +517,7 @@ namespace ReviLink2k25n
 			System.Windows.Forms.TreeNode NodeCategoriaFamilyElem = null;
 
 			System.Windows.Forms.TreeNodeCollection NodesToTest = null;
-			ElementId idCategory;
+			ElementId idType;
 			Category oCurElemCategory;
 			List<Category> oListCategory;
 
@@ -627,14 +619,14 @@ namespace ReviLink2k25n
 
 			//proprietà id TIPO elemento (se esiste): si suppone che il node sia stato preparato in precedenza e
 			//definito il nodo di riferimento per terminare la gerarchia con l'aggiunta del relativo prefisso famiglia
-			idCategory = Elem.GetTypeId();			
+			idType = Elem.GetTypeId();			
 			switch (eType)
 			{
 				case CSGlobals.TipoElemento.TEHOW:
 					//proprietà elemento TIPO parete di sistema
-					if (idCategory!=null && idCategory!=ElementId.InvalidElementId)
+					if (idType!=null && idType!=ElementId.InvalidElementId)
 					{
-						Element eTypeEl = CSGlobals.ActiveDocument.GetElement(idCategory);
+						Element eTypeEl = CSGlobals.ActiveDocument.GetElement(idType);
 						if (eTypeEl!=null)
 						{
 							// Elements classified as TEHOW are expected to have a WallType as
@@ -652,17 +644,17 @@ namespace ReviLink2k25n
 					AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , fyFamily?.Name??"",(fyFamily!=null)? fyFamily.Parameters.ForwardIterator() : null,fySymbol?.Name??"",(fySymbol!=null)? fySymbol.Parameters.ForwardIterator() : null);
 					break;
 				case CSGlobals.TipoElemento.TEIFIM://MullionType
-					if (idCategory!=null && idCategory!=ElementId.InvalidElementId)
+					if (idType!=null && idType!=ElementId.InvalidElementId)
 					{
-						MullionType mType = ((MullionType)CSGlobals.ActiveDocument.GetElement(idCategory));
+						MullionType mType = ((MullionType)CSGlobals.ActiveDocument.GetElement(idType));
 						Family eFamily = (mType!=null) ? mType.Family : null;
 						AppendFamigliaTipoNode(ref NodesToTest,"Famiglia:" , eFamily?.Name??"",(eFamily!=null)? eFamily.Parameters.ForwardIterator() : null,mType?.Name??"",(mType!=null)? mType.Parameters.ForwardIterator() : null);
 					}
 					break;
 				default://proprietà elemento TIPO generico
-					if (idCategory!=null && idCategory!=ElementId.InvalidElementId)
+					if (idType!=null && idType!=ElementId.InvalidElementId)
 					{
-						Element eTypeEl = CSGlobals.ActiveDocument.GetElement(idCategory);
+						Element eTypeEl = CSGlobals.ActiveDocument.GetElement(idType);
 						if (eTypeEl!=null)
 						{
 							string strFamilyName = CSGlobals.GetFamilyName(eTypeEl);
@@ -704,7 +696,7 @@ namespace ReviLink2k25n
 					Part PartElItem = (Part) Elem;
 					System.Windows.Forms.TreeNode nxis = NodeCategoriaFamilyElem.Nodes.Add("Esclusione:"+((PartElItem.Excluded)? "Si" : "No"));
 					RevitPropInfo rpiex = new RevitPropInfo();
-					rpiex.objPValue = (bool)PartElItem.Excluded;
+					rpiex.objPValue = PartElItem.Excluded;
 					nxis.Tag = rpiex;	
 					IList<LinkElementId> eiIds = PartElItem.GetSourceElementIds();
 
@@ -738,7 +730,7 @@ namespace ReviLink2k25n
 						double dblConverted = CSGlobals.ConvertFromInternalUnits(wallItem.Width, pidLengthID);
 						System.Windows.Forms.TreeNode nwid = NodeCategoriaFamilyElem.Nodes.Add("Larghezza: " + dblConverted.ToString());
 						RevitPropInfo rpi = new RevitPropInfo();
-						rpi.objPValue = (double)dblConverted;
+						rpi.objPValue = dblConverted;
 						nwid.Tag = rpi;	
 					}
 					break;
@@ -877,9 +869,9 @@ namespace ReviLink2k25n
 		/// </summary>
 		private void AppendEntityMaterialsAreaVolume(ref System.Windows.Forms.TreeNode NodeRoot, Element Elem)
 		{
-			Units unitss = CSGlobals.ActiveDocument.GetUnits();
-			ForgeTypeId areaUnitId = unitss.GetFormatOptions(SpecTypeId.Area).GetUnitTypeId();
-			ForgeTypeId volumeUnitId = unitss.GetFormatOptions(SpecTypeId.Volume).GetUnitTypeId();
+			Units units = CSGlobals.ActiveDocument.GetUnits();
+			ForgeTypeId areaUnitId = units.GetFormatOptions(SpecTypeId.Area).GetUnitTypeId();
+			ForgeTypeId volumeUnitId = units.GetFormatOptions(SpecTypeId.Volume).GetUnitTypeId();
 			// Iterate through all element Material Ids
 			//https://www.revitapidocs.com/2020/a7ed7a16-9f89-0a9d-bb32-273ff1cb42d8.htm
 			ICollection<ElementId> oMatIds = Elem.GetMaterialIds(false/*oMatIds es materiales*/);
