@@ -508,9 +508,9 @@ namespace ReviLink2k25n
       string delimitersReceived = ";|";
       string delimitersMissed = " \n";
 
-      var ascii = Encoding.GetEncoding(1252); // Latin-1 Western European
+      var encoding = Encoding.GetEncoding(1252); // Latin-1 Western European
 
-      using (StreamReader sr = new StreamReader(_strFileName, ascii))
+      using (StreamReader sr = new StreamReader(_strFileName, encoding))
       {
         while (!sr.EndOfStream)
         {

@@ -49,21 +49,20 @@ namespace ReviLink2k25n
         // by the regeneration below.
         if(CSGlobals.ActiveDocument != null && actualCachedDoc != null && actualCachedDoc.Elementi.Count > 0)
         {
-          var docInfos = new CSMosDocLivInfos();
-          docInfos.LoadListaLivelli(CSGlobals.ActiveDocument);
+          var docLivInfos = new CSMosDocLivInfos();
+          docLivInfos.LoadListaLivelli(CSGlobals.ActiveDocument);
 
 
           var docPhaseInfos = new CSMosDocFaseInfos();
           docPhaseInfos.LoadListaFasi(CSGlobals.ActiveDocument);
 
-          var asciiEncoding = new UnicodeEncodingWithoutPreamble();
           // The file is written in Windows-1252, so characters outside that code page do not keep
           // their original form.
           Encoding encoding = Encoding.GetEncoding(1252);
 
           using(var w = new StreamWriter(_strFileName,false,encoding))
           {
-            docInfos.SerializeTo(w);
+            docLivInfos.SerializeTo(w);
             docPhaseInfos.SerializeTo(w);
 
             // This flag becomes true only when an element from the cache still exists in the
@@ -160,12 +159,12 @@ namespace ReviLink2k25n
                 w.WriteLine(pairElemAct.Value._InfosE.SicsToString());
                 w.WriteLine(pairElemAct.Value._InfosE.MansToString());
                 w.WriteLine(pairElemAct.Value._UniqueIdTipo);
-                String strOCName     = pairElemAct.Value._originalInfo.TypeName();
+                String strOTypeName  = pairElemAct.Value._originalInfo.TypeName();
                 int iTipoElemento    = (int)(pairElemAct.Value._originalInfo.TipoElemento());
-                String strOInfoDType = pairElemAct.Value._originalInfo.FamilyName();
+                String strOFamilyName = pairElemAct.Value._originalInfo.FamilyName();
                 w.WriteLine(iTipoElemento);
-                w.WriteLine(strOCName);
-                w.WriteLine(strOInfoDType);
+                w.WriteLine(strOTypeName);
+                w.WriteLine(strOFamilyName);
                 w.WriteLine(pairElemAct.Value._InfosT.ArtsToString());
                 w.WriteLine(pairElemAct.Value._InfosT.CapsToString());
                 w.WriteLine(pairElemAct.Value._InfosT.SicsToString());
@@ -192,14 +191,14 @@ namespace ReviLink2k25n
                 throw;
               }
 
-              // Only 1 counts as success. 3 reports the licence message, and any other value is
-              // treated as Cancelled.
+              // Only eGeneraOk counts as success. eIsNotConnected reports the licence message, and any
+              // other value is treated as Cancelled.
               switch(lReturnCode)
               {
-                case 1:
+                case (UInt32)CSGlobals.EReturn.eGeneraOk:
                   retRes = Result.Succeeded;
                   break;
-                case 3:
+                case (UInt32)CSGlobals.EReturn.eIsNotConnected:
                   message = "Questa operazione richiede seriale d'abilitazione e protezione hardware";
                   retRes  = Result.Failed;
                   break;

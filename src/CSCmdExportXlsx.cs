@@ -106,10 +106,10 @@ namespace ReviLink2k25n
                             && !(oEle is FamilySymbol))
                         {
                             // Element
-                            ElementId elementId = oEle.GetTypeId();
+                            ElementId oEleTypeId = oEle.GetTypeId();
                             // Null when the element has no type; every later use of it checks for
                             // null.
-                            ElementType oEleTypeRevit = CSGlobals.ActiveDocument.GetElement(elementId) as ElementType;
+                            ElementType oEleTypeRevit = CSGlobals.ActiveDocument.GetElement(oEleTypeId) as ElementType;
 
                             string sValue = String.Empty;
 
@@ -459,10 +459,9 @@ namespace ReviLink2k25n
                 string cellString = String.Empty;
 
 
-                List<XlsxRowData> xlsxRowData_Values = oDictXlsxRowData.Values.ToList();
                 // OrderBy keeps equal keys in their original order. A null TypeName from an
                 // element without a type also sorts first.
-                var sortedXlsxRowData_Values = xlsxRowData_Values
+                var sortedXlsxRowData_Values = oDictXlsxRowData.Values
                     .OrderBy(item => item.TypeName)
                     .ToList();
 

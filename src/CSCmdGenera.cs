@@ -27,8 +27,7 @@ namespace ReviLink2k25n
         {
             Autodesk.Revit.UI.Result result = Autodesk.Revit.UI.Result.Succeeded;
 
-            // The 0 == 0 test is always true, so only the active document check applies.
-            if (0 == 0 && CSGlobals.ActiveDocument != null)
+            if (CSGlobals.ActiveDocument != null)
             {
                 Transaction oTrasaction = new Transaction(CSGlobals.ActiveDocument, "CSCmdGenera");
                 oTrasaction.Start();

@@ -45,10 +45,9 @@ namespace ReviLink2k25n
 
                     if (docCache != null && docCache.Elementi.Count > 0)
                     {
-                        Encoding unicode = new UnicodeEncodingWithoutPreamble();
                         // Code page 1252 is fixed so writer, server and reader agree regardless of
                         // the system ANSI code page.
-                        Encoding enc = (Encoding)Encoding.GetEncoding(1252); //uso il charset ANSI latino occidentale e non quello impostabile nel registro di Windows
+                        Encoding enc = Encoding.GetEncoding(1252); //uso il charset ANSI latino occidentale e non quello impostabile nel registro di Windows
 
                         using (StreamWriter outputFile = new StreamWriter(_strFileName, false, enc))
                         {

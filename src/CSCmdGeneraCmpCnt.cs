@@ -82,11 +82,10 @@ namespace ReviLink2k25n
                         CSMosDocParInfos parametri = new CSMosDocParInfos();
                         parametri.LoadListaParametriText(CSGlobals.ActiveDocument);
 
-                        Encoding unicode = new UnicodeEncodingWithoutPreamble();
                         // Code page 1252 is fixed so the server reads the same bytes whatever the
                         // machine's ANSI code page is. The same encoding is used for the
                         // read-back, so characters outside 1252 are lost in both directions.
-                        Encoding enc = (Encoding)Encoding.GetEncoding(1252); //uso il charset ANSI latino occidentale e non quello impostabile nel registro di Windows
+                        Encoding enc = Encoding.GetEncoding(1252); //uso il charset ANSI latino occidentale e non quello impostabile nel registro di Windows
 
                         using (StreamWriter outputFile = new StreamWriter(_strFileName, false, enc))
                         {
@@ -430,7 +429,7 @@ namespace ReviLink2k25n
                                             // Set once any model parameter is rewritten. It
                                             // decides whether the document cache must be dropped
                                             // at the end.
-                                            Boolean bOnePointFive = false; //dal momento che ora mettiamo tutto in un unico metodo abbiamo bisogno di tener traccia degli articoli & co effettivamente aggiornati
+                                            Boolean bArticoliAggiornati = false; //dal momento che ora mettiamo tutto in un unico metodo abbiamo bisogno di tener traccia degli articoli & co effettivamente aggiornati
 
                                             while (!inputFile.EndOfStream)
                                             {
@@ -487,7 +486,7 @@ namespace ReviLink2k25n
                                                                     {
                                                                         paramMosaico.Set(strInfo);
 
-                                                                        bOnePointFive = true;
+                                                                        bArticoliAggiornati = true;
                                                                     }
                                                                 }
                                                             }
@@ -523,7 +522,7 @@ namespace ReviLink2k25n
                                             // longer matches what the server computed, so the
                                             // whole document entry is dropped and rebuilt on the
                                             // next use.
-                                            if (bOnePointFive)
+                                            if (bArticoliAggiornati)
                                             {
                                                 //siccome i parametri generati dal mosaico vanno a modificare i dati nella cache in modo non deterministico, svuotiamo la cache
                                                 CSGlobals.RL._Cache.RemoveCacheDoc(CSGlobals.ActiveDocument);

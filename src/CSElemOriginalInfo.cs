@@ -180,10 +180,10 @@ namespace ReviLink2k25n
 
             else {
                 //Altrimenti prendi le informazioni da questo elemento
-                ElementId ellTypeId = elem.GetTypeId();
-                if (ellTypeId != null)
+                ElementId elTypeId = elem.GetTypeId();
+                if (elTypeId != null)
                 {
-                    ElementType elType = CSGlobals.ActiveDocument.GetElement(ellTypeId) as ElementType;
+                    ElementType elType = CSGlobals.ActiveDocument.GetElement(elTypeId) as ElementType;
                     if (elType != null)
                     {
                         //Modelli di elementi e non elementi
